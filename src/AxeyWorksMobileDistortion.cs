@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class AxeyWorksMobileDistortion : MonoBehaviour
+{
+    private Material Material;
+
+    private void Start()
+    {
+        Material = GetComponent<Renderer>().material;
+    }
+
+    private void Update()
+    {
+        Vector4 waveAndDistance = Material.GetVector("_WaveAndDistance");
+
+        float wind = waveAndDistance.w;
+
+        float waveByTime = Time.deltaTime * 0.1f * wind * Random.value;
+
+        waveAndDistance.x += waveByTime;
+        waveAndDistance.y -= waveByTime;
+
+        Material.SetVector("_WaveAndDistance", new Vector4(waveAndDistance.x, waveAndDistance.y, waveAndDistance.z, waveAndDistance.w));
+    }
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+
+#if UNITY_EDITOR
+using UnityEditor;
+#endif
+
+[ExecuteInEditMode]
+public class CreateLevelPrefab : MonoBehaviour
+{
+    [ReadOnly]
+    public GameObject defaultLevel;
+
+    public string levelName;
+
+    [BoolToButton("makeLevel")]
+    public bool makeLevel = false;
+
+    [BoolToButton("")]
+    public bool destroyMe = false;
+
+    private void OnValidate()
+    {
+        if (gameObject.activeInHierarchy && makeLevel && defaultLevel)
+        {
+            GameObject newLevel = Instantiate(defaultLevel);
+            newLevel.name = levelName;
+
+            TerrainData terrainData = new TerrainData();
+            terrainData.size = new Vector3(50, 400, 50);
+            terrainData.heightmapResolution = 257;
+            terrainData.baseMapResolution = 1024;
+            terrainData.SetDetailResolution(1024, 8);
+
+            AssetDatabase.CreateAsset(terrainData, "Assets/Do Not Edit OR Delete/Terrains/" + levelName + " Terrain.asset");
+
+            GameObject levelTerrain = Terrain.CreateTerrainGameObject(terrainData);
+            levelTerrain.name = levelName + " Terrain";
+            levelTerrain.transform.SetParent(newLevel.transform);
+
+            string[] temp1 = AssetDatabase.FindAssets("t:Texture2D", new[] { "Assets/Textures/Terrain Textures" });
+            TerrainData terrainDataData = levelTerrain.GetComponent<Terrain>().terrainData;
+            SplatPrototype[] splats = new SplatPrototype[temp1.Length];
+
+            for (int i = 0; i < temp1.Length; i++)
+            {
+                var asset = AssetDatabase.GUIDToAssetPath(temp1[i]);
+                splats[i] = new SplatPrototype();
+                splats[i].texture = AssetDatabase.LoadAssetAtPath<Texture2D>(asset);
+            }
+
+            var offset = terrainDataData.heightmapWidth;
+            var offset_x = terrainDataData.heightmapHeight;
+
+            Debug.Log(offset + ", " + offset_x);
+
+            float[,] HeightValue = terrainDataData.GetHeights(0, 0, offset, offset_x);
+            for (int x = 0; x < offset; x++)
+            {
+                for (int y = 0; y < offset_x; y++)
+                {
+                    HeightValue[x, y] = 0.5f + 0.5f - 0.5f;
+                }
+            }
+
+            levelTerrain.GetComponent<Terrain>().terrainData.SetHeights(0, 0, HeightValue);
+            levelTerrain.GetComponent<Terrain>().terrainData.splatPrototypes = splats;
+
+            destroyMe = true;
+            EditorApplication.delayCall += delegate () 
+            {
+                DestroyImmediate(gameObject);
+            };
+        }
+    }
+
+    private void Update()
+    {
+        if (transform.childCount > 0)
+        {
+            foreach(Transform child in transform)
+            {
+                child.parent = null;
+            }
+        }
+    }
+}
