@@ -5,7 +5,8 @@ public abstract class Block : MonoBehaviour
     public GameObject blockObject;
     public GameObject blockGizmo;
     public int coasts = 0;
-    public Grid grid;
+    public GridHandler grid;
+    public BlockType blockType;
 
     [HideInInspector]
     public GameObject createdBlock;

@@ -65,7 +65,7 @@ public class Build : MonoBehaviour
             {
                 //Network
                 GridNode gridNode = buildHandler.GetGridNode();
-                GridObject gridObject = buildHandler.GetCurrentBlock();
+                Block gridObject = buildHandler.GetCurrentBlock();
                 BuiltBlock builtBlock = new BuiltBlock(gridNode.index, buildHandler.GetRotation(), gridObject.blockType);
                 builtBlocks.Add(builtBlock);                
             }

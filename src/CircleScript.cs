@@ -56,15 +56,15 @@ public class CircleScript : MonoBehaviour
 
     private IEnumerator WaitAndStartCircle()
     {
-        // Loops over the other players, yielding 0.2s for any whose "ready" property is false,
+        // Loops over the other players, yielding 0.2s for any whose "READY" property is false,
         // before the first countdown starts.
         foreach(Player p in Photon.Pun.PhotonNetwork.PlayerListOthers)
         {
             ExitGames.Client.Photon.Hashtable CustomeValue = p.CustomProperties;
 
-            if (CustomeValue.ContainsKey("ready"))
+            if (CustomeValue.ContainsKey("READY"))
             {
-                if ((bool)CustomeValue["ready"] == false)
+                if ((bool)CustomeValue["READY"] == false)
                 {
                     yield return new WaitForSecondsRealtime(0.2f);
                     p.CustomProperties = CustomeValue;
@@ -97,9 +97,8 @@ public class CircleScript : MonoBehaviour
         //shrinks the circle to a random point, the new points is decided by the master client and synced with other clients
         Vector2 circlePoints = circle.localScale.x > 1200 ? Random.insideUnitCircle * 281.8f : Random.insideUnitCircle * (circle.localScale.x / 2 - (circleSize / 2)) + lastPoints;
         PhotonDebugger.IncrementNumberOfMessages("circle");
-        // Sent to all, so a master client that is also connected starts the shrink both here and
-        // through its own RPC; later stages use OthersBuffered.
-        view.RPC("StartCircleShrinkToPoints", RpcTarget.AllBuffered, circlePoints);
+        // Sent to the others only, since this client starts the same shrink itself just below.
+        view.RPC("StartCircleShrinkToPoints", RpcTarget.OthersBuffered, circlePoints);
 
         yield return StartCoroutine(ShrinkCircleToPoints(circlePoints));
 

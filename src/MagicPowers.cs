@@ -170,6 +170,7 @@ public class MagicPowers : MonoBehaviour
                     autoFire = true;
                     pAnim.SetTrigger("LeftClick");
                     pAnim.SetBool("Auto", true);
+                    StartCoroutine(AutoCast(wand));
                 }
             }
             else if (wand.subType == WandSubType.Charged)
@@ -179,6 +180,7 @@ public class MagicPowers : MonoBehaviour
                     charging = true;
                     pAnim.SetTrigger("LeftClick");
                     pAnim.SetBool("Charged", true);
+                    StartCoroutine(ChargeCast(wand));
                 }
             }
             else

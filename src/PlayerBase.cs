@@ -575,7 +575,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         {
             if (this.canDrain == false)
             {
-                if (activeWand.subType == WandSubType.Normal)
+                if (activeWand.subType == WandSubType.None)
                 { StartCoroutine(CastSpell(activeWand)); if (!delayMana) { StartCoroutine(DelayMana()); } }
                 else if (activeWand.subType == WandSubType.Auto)
                 { StartCoroutine(AutoCast(activeWand)); }

@@ -43,8 +43,8 @@ public class PlayerRandomizer : MonoBehaviour {
         
         if (view && PhotonNetwork.IsConnected) {
             PhotonDebugger.IncrementNumberOfMessages("set player textures");
-            // Buffered via the server, so players who join later still receive these indices.
-            view.RPC("SetPlayerPlayerTextures", RpcTarget.AllBufferedViaServer, view.ViewID, skinTextureIndex, hairStyleIndex, hairColorIndex);
+            // Buffered, so players who join later still get these; this client applied them already.
+            view.RPC("SetPlayerPlayerTextures", RpcTarget.OthersBuffered, view.ViewID, skinTextureIndex, hairStyleIndex, hairColorIndex);
         }
     }
 

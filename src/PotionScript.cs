@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Stackable potion pickup. The holding player's client acts first, then announces the pickup to
-/// every client by buffered RPC.
+/// the other clients by buffered RPC.
 /// </summary>
 public class PotionScript : ItemScript {
     [HideInInspector] public GameObject potionPrefab;
@@ -66,7 +66,7 @@ public class PotionScript : ItemScript {
 
                 if (photonView && PhotonNetwork.IsConnected) {
                     PhotonDebugger.IncrementNumberOfMessages("pick up potion");
-                    photonView.RPC("PickUpOrAddPotion", RpcTarget.AllBufferedViaServer, col.gameObject.GetComponent<PlayerBase>().photonView.Owner.ActorNumber, photonView.ViewID);
+                    photonView.RPC("PickUpOrAddPotion", RpcTarget.OthersBuffered, col.gameObject.GetComponent<PlayerBase>().photonView.Owner.ActorNumber, photonView.ViewID);
                 }
             }
         }

@@ -42,7 +42,8 @@ public class Projectile : MonoBehaviour {
             PlayerBase playerBase = gameObject.GetComponent<PlayerBase>();
             float playerHealthBeforeProjHit = playerBase.playerHealth;
 
-            bool dead = playerBase.DoDamage(damage, playerBase);
+            PhotonView shooterView = PhotonView.Find(OwnerViewID);
+            bool dead = playerBase.DoDamage(damage, shooterView ? shooterView.GetComponent<PlayerBase>() : null);
 
             PhotonDebugger.IncrementNumberOfMessages("projectile hit");
             // Damage is already applied here. The RPC and the direct call then report the hit,

@@ -25,6 +25,7 @@ public class StartMatch : MonoBehaviour {
 	// Use this for initialization
 	void Awake () {
 		StaticLoadingScreen.SetActive (true);
+		mapScript = FindObjectOfType<MapScript> ();
 	}
 	void Start () {
 		StartCoroutine (FinishLoadingThenStart ());
@@ -49,6 +50,9 @@ public class StartMatch : MonoBehaviour {
 		hash.Add ("SCENE_IS_READY", true);
 
 		PhotonNetwork.CurrentRoom.SetCustomProperties (hash);
+		StaticLoadingScreen.SetActive (false);
+		mapScript.OpenMapForPlayerToChooseLocationForDrop ();
+		StartCoroutine (SpawnPlayers ());
 		yield return null;
 	}
 

@@ -67,3 +67,21 @@ public class Wand
     [ReadOnly]
     public float spellSpeed;
 }
+
+/// <summary>
+/// The main type of wand
+/// </summary>
+[System.Serializable]
+public enum WandType { Scatter, Burst, Beam, Orb }
+
+/// <summary>
+/// The subtype/variation of wand
+/// </summary>
+[System.Serializable]
+public enum WandSubType { None, Auto, Charged }
+
+/// <summary>
+/// The rarity of the wand
+/// </summary>
+[System.Serializable]
+public enum Rarity { Basic, Normal, Unique, Super, Extraordinary }

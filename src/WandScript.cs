@@ -164,7 +164,7 @@ public class WandScript : ItemScript {
         auraCount = this.transform.childCount;
         SetAuras(auraCount);
 
-        if (wand.rarity == Rarity.Common) {
+        if (wand.rarity == Rarity.Basic) {
             wand.iconColor = new Color(0.541f, 0.565f, 0.58f, 1f);
             wand.baseDamage = 2;
             wand.maxDamage = 20;
@@ -188,8 +188,8 @@ public class WandScript : ItemScript {
             wand.maxDamage = 100;
         }
 
-        // Projectile gives 15, Burst 3, and every other type 1.
-        if (wand.type == WandType.Projectile)
+        // Scatter gives 15, Burst 3, and every other type 1.
+        if (wand.type == WandType.Scatter)
             wand.spellNum = 15;
         else if (wand.type == WandType.Burst)
             wand.spellNum = 3;
@@ -208,12 +208,12 @@ public class WandScript : ItemScript {
     }
 
     /// <summary>
-    /// Projectile has a fixed speed (all four equal). Orb starts at its max with a lower min. Burst
+    /// Scatter has a fixed speed (all four equal). Orb starts at its max with a lower min. Burst
     /// and Beam start at their min with a higher max, e.g. Normal Beam runs 37.5 to 62.5.
     /// </summary>
     private void SetSpeelSpeed() {
-        if (wand.rarity == Rarity.Common) {
-            if (wand.type == WandType.Projectile)
+        if (wand.rarity == Rarity.Basic) {
+            if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 20;
             else if (wand.type == WandType.Orb) {
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = 25;
@@ -226,7 +226,7 @@ public class WandScript : ItemScript {
                 wand.maxSpeed = 50;
             }
         } else if (wand.rarity == Rarity.Normal) {
-            if (wand.type == WandType.Projectile)
+            if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 20;
             else if (wand.type == WandType.Orb) {
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = 30;
@@ -239,7 +239,7 @@ public class WandScript : ItemScript {
                 wand.maxSpeed = 62.5f;
             }
         } else if (wand.rarity == Rarity.Unique) {
-            if (wand.type == WandType.Projectile)
+            if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 25;
             else if (wand.type == WandType.Orb) {
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = 40;
@@ -252,7 +252,7 @@ public class WandScript : ItemScript {
                 wand.maxSpeed = 75;
             }
         } else if (wand.rarity == Rarity.Super) {
-            if (wand.type == WandType.Projectile)
+            if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 25;
             else if (wand.type == WandType.Orb) {
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = 50;
@@ -265,7 +265,7 @@ public class WandScript : ItemScript {
                 wand.maxSpeed = 87.5f;
             }
         } else if (wand.rarity == Rarity.Extraordinary) {
-            if (wand.type == WandType.Projectile)
+            if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 30;
             else if (wand.type == WandType.Orb) {
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = 60;
@@ -296,11 +296,12 @@ public class WandScript : ItemScript {
 
             // auras is the child count, so GetChild(1) or GetChild(2) exists whenever it is
             // reached.
-            if (auras == 2) {
+            if (auras == 2 || auras == 3) {
                 wand.aura2 = transform.GetChild(1);
                 var main2 = wand.aura2.GetComponent<ParticleSystem>().main;
                 main2.startColor = wand.aura2Color;
-            } else if (auras == 3) {
+            }
+            if (auras == 3) {
                 wand.aura3 = transform.GetChild(2);
                 var main2 = wand.aura3.GetComponent<ParticleSystem>().main;
                 main2.startColor = wand.aura3Color;

@@ -1,0 +1,507 @@
+// Stand-in for Unity's maths types: Vector2/3/4, Quaternion, Mathf, Color, Rect, Bounds, Ray, Random.
+using System;
+using System.Globalization;
+using System.Linq;
+
+namespace UnityEngine;
+
+internal static class Fmt
+{
+    internal static string T(string f, params float[] v) =>
+        "(" + string.Join(", ", Array.ConvertAll(v, a => a.ToString(f, CultureInfo.InvariantCulture))) + ")";
+}
+
+public struct Vector2
+{
+    public float x, y;
+    public Vector2(float x, float y) { this.x = x; this.y = y; }
+
+    public static Vector2 zero => new(0, 0);
+    public static Vector2 one => new(1, 1);
+    public static Vector2 up => new(0, 1);
+    public static Vector2 down => new(0, -1);
+    public static Vector2 left => new(-1, 0);
+    public static Vector2 right => new(1, 0);
+
+    public float sqrMagnitude => x * x + y * y;
+    public float magnitude => (float)Math.Sqrt(x * x + y * y);
+    public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+    public void Normalize() { this = normalized; }
+
+    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
+    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+
+    public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
+    public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
+    public static Vector2 operator -(Vector2 a) => new(-a.x, -a.y);
+    public static Vector2 operator *(Vector2 a, Vector2 b) => new(a.x * b.x, a.y * b.y);
+    public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
+    public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
+    public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+    public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
+    public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+
+    public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
+    public override int GetHashCode() => HashCode.Combine(x, y);
+    public override string ToString() => Fmt.T("F2", x, y);
+}
+
+public struct Vector3
+{
+    public float x, y, z;
+    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+    public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
+
+    public static Vector3 zero => new(0, 0, 0);
+    public static Vector3 one => new(1, 1, 1);
+    public static Vector3 up => new(0, 1, 0);
+    public static Vector3 down => new(0, -1, 0);
+    public static Vector3 left => new(-1, 0, 0);
+    public static Vector3 right => new(1, 0, 0);
+    public static Vector3 forward => new(0, 0, 1);
+    public static Vector3 back => new(0, 0, -1);
+
+    public float this[int i]
+    {
+        get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException();
+        set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
+    }
+
+    public float sqrMagnitude => x * x + y * y + z * z;
+    public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+    public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+    public void Normalize() { this = normalized; }
+
+    public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+    public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+    public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
+    public static Vector3 Min(Vector3 a, Vector3 b) => new(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
+    public static Vector3 Max(Vector3 a, Vector3 b) => new(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
+    public static Vector3 Project(Vector3 v, Vector3 n) => Dot(n, n) < 1e-12f ? zero : n * (Dot(v, n) / Dot(n, n));
+    public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
+    // Unsigned angle in degrees.
+    public static float Angle(Vector3 a, Vector3 b)
+    {
+        float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
+        return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
+    }
+
+    public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+    public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+    public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
+    public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator *(float d, Vector3 a) => new(a.x * d, a.y * d, a.z * d);
+    public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
+    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+
+    public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
+    public override int GetHashCode() => HashCode.Combine(x, y, z);
+    public override string ToString() => Fmt.T("F2", x, y, z);
+}
+
+public struct Vector4
+{
+    public float x, y, z, w;
+    public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+    public static Vector4 zero => new(0, 0, 0, 0);
+    public static Vector4 one => new(1, 1, 1, 1);
+
+    public float sqrMagnitude => x * x + y * y + z * z + w * w;
+    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
+    public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+
+    public static Vector4 operator +(Vector4 a, Vector4 b) => new(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
+    public static Vector4 operator -(Vector4 a, Vector4 b) => new(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
+    public static Vector4 operator -(Vector4 a) => new(-a.x, -a.y, -a.z, -a.w);
+    public static Vector4 operator *(Vector4 a, float d) => new(a.x * d, a.y * d, a.z * d, a.w * d);
+    public static Vector4 operator *(float d, Vector4 a) => a * d;
+    public static Vector4 operator /(Vector4 a, float d) => new(a.x / d, a.y / d, a.z / d, a.w / d);
+    public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
+    public static implicit operator Vector4(Vector3 v) => new(v.x, v.y, v.z, 0);
+    public static implicit operator Vector3(Vector4 v) => new(v.x, v.y, v.z);
+
+    public override bool Equals(object o) => o is Vector4 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z) && w.Equals(v.w);
+    public override int GetHashCode() => HashCode.Combine(x, y, z, w);
+    public override string ToString() => Fmt.T("F2", x, y, z, w);
+}
+
+public struct Quaternion
+{
+    public float x, y, z, w;
+    public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+
+    public static Quaternion identity => new(0, 0, 0, 1);
+
+    public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+
+    public static Quaternion Normalize(Quaternion q)
+    {
+        float m = (float)Math.Sqrt(Dot(q, q));
+        return m < 1e-6f ? identity : new(q.x / m, q.y / m, q.z / m, q.w / m);
+    }
+    public Quaternion normalized => Normalize(this);
+    public void Normalize() { this = Normalize(this); }
+
+    public static Quaternion AngleAxis(float angle, Vector3 axis)
+    {
+        Vector3 n = axis.normalized;
+        if (n.sqrMagnitude == 0) return identity;
+        double h = angle * Mathf.Deg2Rad * 0.5;
+        float s = (float)Math.Sin(h);
+        return new(n.x * s, n.y * s, n.z * s, (float)Math.Cos(h));
+    }
+
+    // Degrees; applied about Z, then X, then Y.
+    public static Quaternion Euler(float x, float y, float z) =>
+        AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
+    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+
+    // Angles in 0..360 such that Euler(eulerAngles) gives this rotation back.
+    public Vector3 eulerAngles
+    {
+        get
+        {
+            Quaternion q = Normalize(this);
+            double qx = q.x, qy = q.y, qz = q.z, qw = q.w;
+            double m00 = 1 - 2 * (qy * qy + qz * qz), m02 = 2 * (qx * qz + qw * qy);
+            double m10 = 2 * (qx * qy + qw * qz), m11 = 1 - 2 * (qx * qx + qz * qz), m12 = 2 * (qy * qz - qw * qx);
+            double m20 = 2 * (qx * qz - qw * qy), m22 = 1 - 2 * (qx * qx + qy * qy);
+            // Looking straight up or down (pole), all the turn goes into y.
+            bool pole = Math.Abs(m12) >= 0.999999;
+            return new(Deg360(pole ? -Math.Sign(m12) * Math.PI / 2 : Math.Asin(-m12)),
+                Deg360(pole ? Math.Atan2(-m20, m00) : Math.Atan2(m02, m22)), Deg360(pole ? 0 : Math.Atan2(m10, m11)));
+        }
+        set { this = Euler(value); }
+    }
+
+    static float Deg360(double rad)
+    {
+        double d = rad * (180.0 / Math.PI) % 360.0;
+        if (d <= 0) d = d < 0 ? d + 360.0 : 0;
+        float f = (float)d;
+        return f >= 360f ? 0f : f;
+    }
+
+    public static Quaternion operator *(Quaternion a, Quaternion b) => new(
+        a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y, a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
+        a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w, a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+
+    public static Vector3 operator *(Quaternion q, Vector3 v)
+    {
+        Vector3 u = new Vector3(q.x, q.y, q.z);
+        Vector3 t = 2f * Vector3.Cross(u, v);
+        return v + q.w * t + Vector3.Cross(u, t);
+    }
+
+    public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(Dot(a, b)) > 0.999999f;
+    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+
+    public static Quaternion Inverse(Quaternion q)
+    {
+        float n = Dot(q, q);
+        return n < 1e-12f ? identity : new(-q.x / n, -q.y / n, -q.z / n, q.w / n);
+    }
+
+    public static Quaternion FromToRotation(Vector3 from, Vector3 to)
+    {
+        Vector3 a = from.normalized, b = to.normalized;
+        if (a.sqrMagnitude == 0 || b.sqrMagnitude == 0) return identity;
+        float d = Vector3.Dot(a, b);
+        if (d > 0.999999f) return identity;
+        if (d < -0.999999f)
+        {
+            Vector3 axis = Vector3.Cross(a, Vector3.right);
+            return AngleAxis(180, axis.sqrMagnitude > 1e-6f ? axis : Vector3.Cross(a, Vector3.up));
+        }
+        Vector3 c = Vector3.Cross(a, b);
+        return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
+    }
+
+    // Rotation whose forward (z) is along forward and whose up is as close to up as possible.
+    public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+    {
+        Vector3 f = forward.normalized;
+        if (f.sqrMagnitude == 0) return identity;
+        Vector3 r = Vector3.Cross(up, f);
+        if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f);
+        Vector3 u = Vector3.Cross(f, r.normalized);
+        // Turn forward onto f, then about f until the turned up meets u.
+        Quaternion q = FromToRotation(Vector3.forward, f);
+        Vector3 u1 = q * Vector3.up;
+        float ang = (float)Math.Atan2(Vector3.Dot(Vector3.Cross(u1, u), f), Vector3.Dot(u1, u)) * Mathf.Rad2Deg;
+        return Normalize(AngleAxis(ang, f) * q);
+    }
+    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
+
+    // Angle in degrees between two rotations.
+    public static float Angle(Quaternion a, Quaternion b)
+    {
+        float d = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
+        return d > 0.999999f ? 0f : (float)(2 * Math.Acos(d) * Mathf.Rad2Deg);
+    }
+
+    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Mix(a, b, t, false);
+    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Mix(a, b, t, true);
+    static Quaternion Mix(Quaternion a, Quaternion b, float t, bool arc)
+    {
+        t = Mathf.Clamp01(t); a = Normalize(a); b = Normalize(b);
+        double d = Dot(a, b), sg = d < 0 ? -1 : 1, wa = 1 - t, wb = t;
+        d = Math.Abs(d);
+        if (arc && d < 0.9995) { double th = Math.Acos(d); wa = Math.Sin((1 - t) * th); wb = Math.Sin(t * th); }
+        wb *= sg;
+        return Normalize(new Quaternion((float)(a.x * wa + b.x * wb), (float)(a.y * wa + b.y * wb), (float)(a.z * wa + b.z * wb), (float)(a.w * wa + b.w * wb)));
+    }
+
+    public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
+    public override int GetHashCode() => HashCode.Combine(x, y, z, w);
+    public override string ToString() => Fmt.T("F5", x, y, z, w);
+}
+
+public static class Mathf
+{
+    public const float PI = (float)Math.PI;
+    public const float Infinity = float.PositiveInfinity;
+    public const float NegativeInfinity = float.NegativeInfinity;
+    public const float Epsilon = float.Epsilon;
+    public const float Deg2Rad = (float)(Math.PI / 180.0);
+    public const float Rad2Deg = (float)(180.0 / Math.PI);
+
+    public static float Min(float a, float b) => a < b ? a : b;
+    public static int Min(int a, int b) => a < b ? a : b;
+    public static float Min(params float[] v) => v.Length == 0 ? 0 : v.Min();
+    public static int Min(params int[] v) => v.Length == 0 ? 0 : v.Min();
+    public static float Max(float a, float b) => a > b ? a : b;
+    public static int Max(int a, int b) => a > b ? a : b;
+    public static float Max(params float[] v) => v.Length == 0 ? 0 : v.Max();
+    public static int Max(params int[] v) => v.Length == 0 ? 0 : v.Max();
+
+    public static float Abs(float f) => Math.Abs(f);
+    public static int Abs(int i) => Math.Abs(i);
+    public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+    public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+    public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+    public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
+
+    public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+    public static float Sqrt(float f) => (float)Math.Sqrt(f);
+    public static float Sin(float f) => (float)Math.Sin(f);
+    public static float Cos(float f) => (float)Math.Cos(f);
+    public static float Tan(float f) => (float)Math.Tan(f);
+    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+
+    // Halves round to the even number, like System.Math.Round.
+    public static float Round(float f) => (float)Math.Round(f);
+    public static int RoundToInt(float f) => (int)Math.Round(f);
+    public static float Floor(float f) => (float)Math.Floor(f);
+    public static int FloorToInt(float f) => (int)Math.Floor(f);
+    public static float Ceil(float f) => (float)Math.Ceiling(f);
+    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+    // 1 for zero and positive, -1 for negative.
+    public static float Sign(float f) => f >= 0 ? 1f : -1f;
+
+    public static bool Approximately(float a, float b) =>
+        Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-44f);
+    public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
+    // Shortest signed difference from current to target, in -180..180.
+    public static float DeltaAngle(float current, float target)
+    {
+        float d = Repeat(target - current, 360);
+        return d > 180 ? d - 360 : d;
+    }
+}
+
+public struct Color
+{
+    public float r, g, b, a;
+    public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+    public Color(float r, float g, float b) { this.r = r; this.g = g; this.b = b; a = 1; }
+
+    public static Color white => new(1, 1, 1, 1);
+    public static Color black => new(0, 0, 0, 1);
+    public static Color red => new(1, 0, 0, 1);
+    public static Color green => new(0, 1, 0, 1);
+    public static Color blue => new(0, 0, 1, 1);
+    public static Color gray => new(0.5f, 0.5f, 0.5f, 1);
+    public static Color grey => gray;
+    public static Color clear => new(0, 0, 0, 0);
+    public static Color yellow => new(1, 0.92f, 0.016f, 1);
+    public static Color cyan => new(0, 1, 1, 1);
+    public static Color magenta => new(1, 0, 1, 1);
+
+    public static Color operator +(Color x, Color y) => (Vector4)x + (Vector4)y;
+    public static Color operator -(Color x, Color y) => (Vector4)x - (Vector4)y;
+    public static Color operator *(Color x, Color y) => new(x.r * y.r, x.g * y.g, x.b * y.b, x.a * y.a);
+    public static Color operator *(Color x, float d) => (Vector4)x * d;
+    public static Color operator *(float d, Color x) => (Vector4)x * d;
+    public static Color operator /(Color x, float d) => (Vector4)x / d;
+    public static bool operator ==(Color x, Color y) => (Vector4)x == (Vector4)y;
+    public static bool operator !=(Color x, Color y) => !(x == y);
+    public static implicit operator Vector4(Color c) => new(c.r, c.g, c.b, c.a);
+    public static implicit operator Color(Vector4 v) => new(v.x, v.y, v.z, v.w);
+
+    public static Color Lerp(Color x, Color y, float t) => Vector4.Lerp(x, y, t);
+
+    // h, s, v in 0..1 (h wraps around); alpha 1. Without hdr the result is clamped to 0..1.
+    public static Color HSVToRGB(float h, float s, float v, bool hdr)
+    {
+        // Each channel falls off from v as the hue moves away from that channel's own sector.
+        Func<float, float> ch = n =>
+        {
+            float k = Mathf.Repeat(n + h * 6f, 6f), c = v - v * s * Mathf.Clamp01(Math.Min(k, 4 - k));
+            return hdr ? c : Mathf.Clamp01(c);
+        };
+        return new(ch(5), ch(3), ch(1));
+    }
+    public static Color HSVToRGB(float h, float s, float v) => HSVToRGB(h, s, v, true);
+
+    public static void RGBToHSV(Color c, out float h, out float s, out float v)
+    {
+        float max = Math.Max(c.r, Math.Max(c.g, c.b)), min = Math.Min(c.r, Math.Min(c.g, c.b)), d = max - min;
+        v = max;
+        s = max > 0 ? d / max : 0;
+        if (d <= 0) { h = 0; return; }
+        if (max == c.r) h = (c.g - c.b) / d;
+        else if (max == c.g) h = 2 + (c.b - c.r) / d;
+        else h = 4 + (c.r - c.g) / d;
+        h /= 6;
+        if (h < 0) h += 1;
+    }
+
+    public override bool Equals(object o) => o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
+    public override int GetHashCode() => HashCode.Combine(r, g, b, a);
+    public override string ToString() => "RGBA" + Fmt.T("F3", r, g, b, a);
+}
+
+public struct Rect
+{
+    public float x, y, width, height;
+    public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+    public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
+
+    public float xMin => Math.Min(x, x + width);
+    public float xMax => Math.Max(x, x + width);
+    public float yMin => Math.Min(y, y + height);
+    public float yMax => Math.Max(y, y + height);
+    public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
+    public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
+    public Vector2 center => new(x + width / 2, y + height / 2);
+
+    public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
+    public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
+}
+
+public struct Ray
+{
+    Vector3 o, d;
+    public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
+    public Vector3 origin { get => o; set => o = value; }
+    public Vector3 direction { get => d; set => d = value.normalized; }
+    public Vector3 GetPoint(float distance) => o + d * distance;
+    public override string ToString() => "Origin: " + o + ", Dir: " + d;
+}
+
+public struct Bounds
+{
+    public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
+
+    public Vector3 center { get; set; }
+    public Vector3 extents { get; set; }
+    public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
+    public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
+    public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+
+    public void SetMinMax(Vector3 mn, Vector3 mx) { extents = (mx - mn) * 0.5f; center = mn + extents; }
+    public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
+    public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
+
+    public bool Contains(Vector3 p)
+    {
+        Vector3 a = min, b = max;
+        return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
+    }
+    public bool Intersects(Bounds o)
+    {
+        Vector3 a = min, b = max, oa = o.min, ob = o.max;
+        return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
+    }
+    public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
+    public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
+
+    // Distance along the ray to where it enters the box; 0 when the origin is inside.
+    public bool IntersectRay(Ray ray, out float distance)
+    {
+        distance = 0;
+        Vector3 o = ray.origin, d = ray.direction, a = min, b = max;
+        double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
+        for (int i = 0; i < 3; i++)
+        {
+            if (d[i] == 0) { if (o[i] < a[i] || o[i] > b[i]) return false; continue; }
+            double t1 = (a[i] - o[i]) / (double)d[i], t2 = (b[i] - o[i]) / (double)d[i];
+            tmin = Math.Max(tmin, Math.Min(t1, t2));
+            tmax = Math.Min(tmax, Math.Max(t1, t2));
+            if (tmin > tmax) return false;
+        }
+        if (tmax < 0) return false;
+        distance = (float)Math.Max(tmin, 0);
+        return true;
+    }
+    public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
+
+    public override string ToString() => "Center: " + center + ", Extents: " + extents;
+}
+
+public static class Random
+{
+    // xorshift128; each state word is the seed run through a hash mix.
+    static uint s0, s1, s2, s3;
+    static Random() { InitState((int)(DateTime.Now.Ticks ^ Environment.TickCount64)); }
+
+    // Same seed, same sequence from here on.
+    public static void InitState(int seed)
+    {
+        uint[] v = new uint[4];
+        for (uint i = 0; i < 4; i++)
+        {
+            uint z = (uint)seed * 0x9E3779B9u + (i + 1) * 0x632BE5ABu;
+            z = (z ^ (z >> 16)) * 0x85EBCA6Bu; z = (z ^ (z >> 13)) * 0xC2B2AE35u; v[i] = z ^ (z >> 16);
+        }
+        s0 = v[0] | 1; s1 = v[1]; s2 = v[2]; s3 = v[3];
+    }
+    static uint Next()
+    {
+        uint t = s0 ^ (s0 << 11);
+        s0 = s1; s1 = s2; s2 = s3;
+        s3 = s3 ^ (s3 >> 19) ^ t ^ (t >> 8);
+        return s3;
+    }
+
+    // 0..1, both ends included.
+    public static float value => (Next() >> 8) / 16777215f;
+    // min..max, both ends included.
+    public static float Range(float min, float max) => min + (max - min) * value;
+    // min..max-1; min when max <= min.
+    public static int Range(int min, int max) => max <= min ? min : (int)(min + (long)(Next() % (ulong)((long)max - min)));
+
+    public static Vector2 insideUnitCircle
+    {
+        get { double a = value * 2 * Math.PI, r = Math.Sqrt(value); return new((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
+    }
+    public static Vector3 onUnitSphere
+    {
+        get
+        {
+            double z = Range(-1f, 1f), a = value * 2 * Math.PI, r = Math.Sqrt(1 - z * z);
+            return new((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
+        }
+    }
+    public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
+}

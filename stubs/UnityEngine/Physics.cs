@@ -1,0 +1,290 @@
+// Stand-in for Unity's physics: box, sphere, capsule and mesh colliders as world-space shapes, raycasts,
+// trigger messages, CharacterController.Move and a plain Rigidbody (velocity, gravity, forces).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public struct RaycastHit
+    {
+        public Vector3 point, normal;
+        public float distance;
+        public Collider collider;
+        public Transform transform { get { return collider ? collider.transform : null; } }
+        public Rigidbody rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled = true;
+        public bool isTrigger;
+
+        public virtual Bounds bounds { get { return Box(Vector3.zero, Vector3.one); } }
+        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
+
+        internal bool Live { get { return enabled && !destroyed && gameObject.InScene && gameObject.activeInHierarchy; } }
+
+        protected Bounds Box(Vector3 center, Vector3 size)
+        {
+            Bounds b = new Bounds(transform.TransformPoint(center), Vector3.zero);
+            for (int i = 0; i < 8; i++)
+                b.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1))));
+            return b;
+        }
+
+        internal virtual bool Contains(Vector3 p)
+        {
+            Bounds b = bounds;
+            return p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
+        }
+
+        internal virtual bool Intersect(Ray ray, out float distance) { return bounds.IntersectRay(ray, out distance); }
+
+        internal virtual bool Overlaps(Collider other, float eps = 0f)
+        {
+            if (other is SphereCollider s) return s.Overlaps(this, eps);
+            Bounds a = bounds, b = other.bounds;
+            return a.min.x < b.max.x - eps && a.max.x > b.min.x + eps && a.min.y < b.max.y - eps && a.max.y > b.min.y + eps
+                && a.min.z < b.max.z - eps && a.max.z > b.min.z + eps;
+        }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center;
+        public Vector3 size = Vector3.one;
+        public override Bounds bounds { get { return Box(center, size); } }
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f;
+
+        Vector3 WorldCenter { get { return transform.TransformPoint(center); } }
+        float WorldRadius
+        {
+            get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); }
+        }
+
+        public override Bounds bounds { get { return new Bounds(WorldCenter, Vector3.one * WorldRadius * 2); } }
+
+        internal override bool Contains(Vector3 p) { return (p - WorldCenter).sqrMagnitude < WorldRadius * WorldRadius; }
+
+        internal override bool Intersect(Ray ray, out float distance)
+        {
+            Vector3 oc = ray.origin - WorldCenter;
+            float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - WorldRadius * WorldRadius;
+            float disc = b * b - c;
+            distance = 0;
+            if (disc < 0) return false;
+            distance = -b - Mathf.Sqrt(disc);
+            if (distance < 0) distance = -b + Mathf.Sqrt(disc);
+            return distance >= 0;
+        }
+
+        internal override bool Overlaps(Collider other, float eps = 0f)
+        {
+            Vector3 c = WorldCenter;
+            float r = WorldRadius - eps;
+            if (other is SphereCollider s) return (s.WorldCenter - c).sqrMagnitude < (r + s.WorldRadius) * (r + s.WorldRadius);
+            Bounds b = other.bounds;
+            Vector3 nearest = new Vector3(Mathf.Clamp(c.x, b.min.x, b.max.x), Mathf.Clamp(c.y, b.min.y, b.max.y), Mathf.Clamp(c.z, b.min.z, b.max.z));
+            return (nearest - c).sqrMagnitude < r * r;
+        }
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f;
+        public int direction = 1;
+        public override Bounds bounds { get { return Box(center, new Vector3(radius * 2, Mathf.Max(height, radius * 2), radius * 2)); } }
+    }
+
+    public class MeshCollider : Collider
+    {
+        public bool convex;
+        public override Bounds bounds
+        {
+            get { Renderer r = GetComponent<Renderer>(); return r ? r.bounds : Box(Vector3.zero, Vector3.one); }
+        }
+    }
+
+    public class CharacterController : Collider
+    {
+        public Vector3 center;
+        public float radius = 0.5f, height = 2f, stepOffset = 0.3f;
+        [NonSerialized] public bool isGrounded;
+        [NonSerialized] public Vector3 velocity;
+
+        public override Bounds bounds { get { return Box(center, new Vector3(radius * 2, Mathf.Max(height, radius * 2), radius * 2)); } }
+
+        /// <summary>Moves by motion, sliding along solid colliders: each axis that would enter one is held back.</summary>
+        public CollisionFlags Move(Vector3 motion)
+        {
+            CollisionFlags flags = CollisionFlags.None;
+            Vector3 start = transform.position;
+            isGrounded = false;
+            foreach (Vector3 axis in new[] { Vector3.right, Vector3.forward })
+            {
+                Vector3 before = transform.position;
+                transform.position = before + axis * Vector3.Dot(motion, axis);
+                if (Blocker() != null) { transform.position = before; flags |= CollisionFlags.Sides; }
+            }
+            if (motion.y != 0)
+            {
+                Vector3 before = transform.position;
+                transform.position = before + Vector3.up * motion.y;
+                Collider below = Blocker();
+                if (below != null && motion.y < 0)
+                {
+                    transform.position += Vector3.up * (below.bounds.max.y - bounds.min.y);
+                    if (Blocker() != null) transform.position = before;
+                    isGrounded = true;
+                    flags |= CollisionFlags.Below;
+                }
+                else if (below != null) { transform.position = before; flags |= CollisionFlags.Above; }
+            }
+            velocity = (transform.position - start) / Time.deltaTime;
+            return flags;
+        }
+
+        Collider Blocker()
+        {
+            foreach (Collider c in Physics.Colliders())
+                if (!c.isTrigger && !c.transform.IsChildOf(transform) && Overlaps(c, 1e-3f)) return c;
+            return null;
+        }
+    }
+
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity, angularVelocity;
+        public float mass = 1f, drag;
+        public bool useGravity = true, isKinematic;
+
+        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
+        {
+            switch (mode)
+            {
+                case ForceMode.Force: velocity += force * Time.fixedDeltaTime / mass; break;
+                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
+                case ForceMode.Impulse: velocity += force / mass; break;
+                default: velocity += force; break;
+            }
+        }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        internal static List<Collider> Colliders() { return Engine.SceneComponents<Collider>().Where(c => c.Live).ToList(); }
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, float maxDistance) { return Raycast(ray, out RaycastHit hit, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers); }
+
+        /// <summary>The nearest enabled collider along the ray, triggers included, never one that holds the ray's origin.</summary>
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = new RaycastHit();
+            float best = float.MaxValue;
+            foreach (Collider c in Colliders())
+            {
+                if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.Contains(ray.origin)) continue;
+                if (c.Intersect(ray, out float d) && d <= maxDistance + 1e-4f && d < best)
+                {
+                    best = d;
+                    hitInfo.collider = c;
+                    hitInfo.distance = d;
+                    hitInfo.point = ray.GetPoint(d);
+                    hitInfo.normal = Normal(c, hitInfo.point);
+                }
+            }
+            return hitInfo.collider != null;
+        }
+
+        static Vector3 Normal(Collider c, Vector3 p)
+        {
+            Bounds b = c.bounds;
+            Vector3 d = p - b.center;
+            Vector3 e = b.extents;
+            float x = e.x > 0 ? Mathf.Abs(d.x) / e.x : 0, y = e.y > 0 ? Mathf.Abs(d.y) / e.y : 0, z = e.z > 0 ? Mathf.Abs(d.z) / e.z : 0;
+            if (c is SphereCollider) return d.normalized;
+            if (y >= x && y >= z) return new Vector3(0, Mathf.Sign(d.y), 0);
+            return x >= z ? new Vector3(Mathf.Sign(d.x), 0, 0) : new Vector3(0, 0, Mathf.Sign(d.z));
+        }
+
+        internal static void Reset() { touching.Clear(); }
+
+        /// <summary>One physics step: bodies move by their velocity, then overlaps with a trigger send the trigger messages.</summary>
+        internal static void Simulate()
+        {
+            List<Collider> all = Colliders();
+            foreach (Rigidbody body in Engine.SceneComponents<Rigidbody>())
+            {
+                if (body.isKinematic || !body.gameObject.activeInHierarchy) continue;
+                if (body.useGravity) body.velocity += gravity * Time.fixedDeltaTime;
+                if (body.drag > 0) body.velocity *= Mathf.Clamp01(1 - body.drag * Time.fixedDeltaTime);
+                Vector3 before = body.transform.position;
+                body.transform.position = before + body.velocity * Time.fixedDeltaTime;
+                if (Solid(body) is Collider own && all.Any(c => !c.isTrigger && !c.transform.IsChildOf(body.transform) && own.Overlaps(c, 1e-3f)))
+                {
+                    body.transform.position = before;
+                    body.velocity = Vector3.zero;
+                }
+            }
+
+            all = Colliders();
+            HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+            foreach (Collider a in all)
+            {
+                if (Body(a) == null) continue;
+                foreach (Collider b in all)
+                {
+                    if (a == b || (!a.isTrigger && !b.isTrigger) || Body(a) == Body(b)) continue;
+                    var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
+                    if (!now.Contains(pair) && a.Overlaps(b)) now.Add(pair);
+                }
+            }
+            foreach (var pair in now)
+                Send(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            foreach (var pair in touching)
+                if (!now.Contains(pair) && pair.Item1.Live && pair.Item2.Live) Send(pair, "OnTriggerExit");
+            touching = now;
+        }
+
+        static Component Body(Collider c)
+        {
+            return (Component)c.GetComponentInParent<Rigidbody>() ?? c.GetComponentInParent<CharacterController>();
+        }
+
+        static Collider Solid(Rigidbody body)
+        {
+            return body.GetComponents<Collider>().FirstOrDefault(c => !c.isTrigger && c.enabled);
+        }
+
+        static void Send((Collider, Collider) pair, string message)
+        {
+            Deliver(pair.Item1, pair.Item2, message);
+            Deliver(pair.Item2, pair.Item1, message);
+        }
+
+        static void Deliver(Collider to, Collider other, string message)
+        {
+            if (!to || !other) return;
+            foreach (MonoBehaviour m in to.GetComponents<MonoBehaviour>())
+                if (m) Engine.Call(m, message, new object[] { other });
+        }
+    }
+}
