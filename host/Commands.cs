@@ -20,7 +20,8 @@ namespace Host
 
         public static void Run(string line)
         {
-            string[] w = line.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            // Words split at spaces; "a name with spaces" in double quotes is one word.
+            string[] w = System.Text.RegularExpressions.Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (w.Length == 0 || w[0].StartsWith("#")) return;
             try
             {
@@ -49,8 +50,8 @@ namespace Host
                 case "join": RemoteClients.Join(Rest(w, 1)); return true;
                 case "defeat": if (!RemoteClients.Defeat(Rest(w, 1))) Engine.Output("No player named " + Rest(w, 1)); return true;
                 case "rpc": RemoteClients.ReceiveRpc(int.Parse(w[1]), w[2], w.Skip(3).Cast<object>().ToArray()); return true;
-                case "scene": Engine.LoadSceneNow(Rest(w, 1)); Engine.Output("Scene " + Rest(w, 1) + " loaded"); return true;
-                case "edit": Engine.EditMode = true; Engine.LoadSceneNow(Engine.ActiveScene); Engine.Output("Editor: " + Engine.ActiveScene); return true;
+                case "scene": Engine.LoadSceneNow(Rest(w, 1)); return true;
+                case "edit": Engine.EditMode = true; Engine.LoadSceneNow(Engine.ActiveScene); return true;
                 case "play": Engine.EnterPlayMode(); Engine.Output("Play mode"); return true;
                 case "set": Set(w); return true;
                 case "select": Engine.Selected = FindObject(w[1]) as GameObject; Engine.Output("Selected " + (Engine.Selected ? Engine.Selected.name : "nothing")); return true;
@@ -134,8 +135,8 @@ namespace Host
         {
             foreach (GameObject g in Engine.SceneComponents<Transform>().Select(t => t.gameObject).Where(x => x.activeInHierarchy))
             {
-                foreach (Text t in g.GetComponents<Text>()) if (t.enabled) Engine.Output(g.name + ": " + t.text);
-                foreach (TMPro.TMP_Text t in g.GetComponents<TMPro.TMP_Text>()) if (t.enabled) Engine.Output(g.name + ": " + t.text);
+                foreach (Text t in g.GetComponents<Text>()) if (t.enabled && t.text != "") Engine.Output(g.name + ": " + t.text);
+                foreach (TMPro.TMP_Text t in g.GetComponents<TMPro.TMP_Text>()) if (t.enabled && t.text != "") Engine.Output(g.name + ": " + t.text);
             }
             foreach (GameObject p in GameObject.FindGameObjectsWithTag("Player"))
             {

@@ -1,8 +1,9 @@
 // The start: does Unity's part. Loads a scene as the editor would, then reads one command a line from
 // standard input and prints what the player would see. `dotnet run --project host -- [Scene] [--edit]`
 using System;
-using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Host
 {
@@ -22,6 +23,7 @@ namespace Host
         public static void Start(string scene, bool edit)
         {
             UnityEngine.Engine.Reset();
+            ResetStatics();
             Assets.Load();
             UnityEngine.Engine.SceneBuilder = Scenes.Build;
             UnityEngine.Engine.EditMode = edit;
@@ -31,7 +33,18 @@ namespace Host
                 scene = "Launcher";
             }
             UnityEngine.Engine.LoadSceneNow(scene);
-            UnityEngine.Engine.Output("Scene " + scene + (edit ? " (editor)" : "") + " loaded");
+        }
+
+        static Dictionary<FieldInfo, object> statics;
+
+        /// <summary>The scripts' static fields as a new run of the game has them (kept from the first start).</summary>
+        static void ResetStatics()
+        {
+            IEnumerable<FieldInfo> fields = typeof(PlayerBase).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly);
+            if (statics == null) statics = fields.ToDictionary(f => f, f => f.GetValue(null));
+            else foreach (KeyValuePair<FieldInfo, object> kv in statics) kv.Key.SetValue(null, kv.Value);
         }
     }
 }

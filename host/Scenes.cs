@@ -52,7 +52,7 @@ namespace Host
 
         static void GameIsland()
         {
-            Cube("Island Ground", null, new Vector3(0, -1, 0), new Vector3(1300, 1, 1300), new Color(0.8f, 0.7f, 0.4f), true);
+            Cube("Island Ground", null, new Vector3(0, -0.51f, 0), new Vector3(1300, 1, 1300), new Color(0.8f, 0.7f, 0.4f), true);
             Transform pivot = CameraPivot();
             Generator(new Vector3(-610, 0, -610), new Vector3(1220, 30, 1220));
 

@@ -48,8 +48,8 @@ public class LootChestScript : MonoBehaviour
         if (PhotonNetwork.InRoom && !PhotonNetwork.IsMasterClient)
             return;
 
-        GameObject wand = SpawnItem(gameGenerator.generator.wands[Random.Range(0, gameGenerator.generator.wands.Count)], "Wands/");
-        GameObject potion = SpawnItem(gameGenerator.potions[Random.Range(0, gameGenerator.potions.Count)], "Potions/");
+        GameObject wand = SpawnItem(gameGenerator.generator.wands[Random.Range(0, gameGenerator.generator.wands.Count)], "Wands/", 0);
+        GameObject potion = SpawnItem(gameGenerator.potions[Random.Range(0, gameGenerator.potions.Count)], "Potions/", 1);
 
         if (PhotonNetwork.InRoom)
         {
@@ -63,17 +63,6 @@ public class LootChestScript : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// In a room the prefab is made from Resources under folder + its name (the wands live in
-    /// Resources/Wands, the potions in Resources/Potions).
-    /// </summary>
-    private GameObject SpawnItem(GameObject prefab, string folder)
-    {
-        if (PhotonNetwork.InRoom)
-            return PhotonNetwork.Instantiate(folder + prefab.name, transform.position, Quaternion.identity);
-        return Instantiate(prefab, transform.position, Quaternion.identity);
-    }
-
     public void ForceItemsOutOfChest(int[] viewIDs)
     {
         for (int i = 0; i < viewIDs.Length; i++)
@@ -81,11 +70,29 @@ public class LootChestScript : MonoBehaviour
     }
 
     /// <summary>
-    /// Each item flies out forwards and up, turned a little further round than the one before.
+    /// The way item i leaves the chest: out of its front, the first 30 degrees to one side, the
+    /// next 30 to the other.
     /// </summary>
+    private Vector3 OutOfChest(int i)
+    {
+        return Quaternion.Euler(0, 60 * i - 30, 0) * transform.forward;
+    }
+
+    /// <summary>
+    /// Makes item i a unit up and a unit out on its way, so the two never start inside each other.
+    /// In a room the prefab is made from Resources under folder + its name (the wands live in
+    /// Resources/Wands, the potions in Resources/Potions).
+    /// </summary>
+    private GameObject SpawnItem(GameObject prefab, string folder, int i)
+    {
+        Vector3 position = transform.position + Vector3.up + OutOfChest(i);
+        if (PhotonNetwork.InRoom)
+            return PhotonNetwork.Instantiate(folder + prefab.name, position, Quaternion.identity);
+        return Instantiate(prefab, position, Quaternion.identity);
+    }
+
     private void PushOut(GameObject item, int i)
     {
-        Vector3 direction = Quaternion.Euler(0, 60 * i - 30, 0) * (transform.forward + Vector3.up);
-        item.GetComponent<ItemScript>().AddForceToItem(300f, direction);
+        item.GetComponent<ItemScript>().AddForceToItem(300f, OutOfChest(i) + Vector3.up);
     }
 }

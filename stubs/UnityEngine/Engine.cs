@@ -36,7 +36,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject g in all.ToArray()) g.destroyed = true;
-            all.Clear(); coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
+            all.Clear(); found.Clear(); Version++; coroutines.Clear(); invokes.Clear(); pendingDestroy.Clear(); Exceptions.Clear();
             TimeD = 0; FrameCount = 0; EditMode = false; Selected = null; pendingScene = null; loading = false;
             ActiveScene = ""; ResourcePrefabs.Clear(); Output = Console.WriteLine;
             Input.Reset();
@@ -53,14 +53,30 @@ namespace UnityEngine
             try { build(); } finally { BuildingAssets = was; }
         }
 
-        internal static void Register(GameObject g) { all.Add(g); }
-        internal static void MoveToEnd(GameObject g) { if (all.Remove(g)) all.Add(g); }
-        internal static IEnumerable<GameObject> SceneObjects() { return all.Where(g => g.InScene).ToList(); }
+        /// <summary>Bumped whenever objects, components, parents, activity or enabled states change: the finds' lists are kept until then.</summary>
+        internal static int Version;
+        static readonly Dictionary<Type, (int version, object list)> found = new Dictionary<Type, (int, object)>();
+
+        internal static void Register(GameObject g) { all.Add(g); Version++; }
+        internal static void MoveToEnd(GameObject g) { if (all.Remove(g)) all.Add(g); Version++; }
+
+        internal static List<GameObject> SceneObjects()
+        {
+            return Kept(() => all.Where(g => g.InScene).ToList());
+        }
+
+        static List<T> Kept<T>(Func<List<T>> make)
+        {
+            if (found.TryGetValue(typeof(T), out var kept) && kept.version == Version) return (List<T>)kept.list;
+            List<T> list = make();
+            found[typeof(T)] = (Version, list);
+            return list;
+        }
         internal static IEnumerable<GameObject> AssetObjects() { return all.Where(g => !g.destroyed && g.Root.isAsset).ToList(); }
 
-        public static IEnumerable<T> SceneComponents<T>()
+        public static List<T> SceneComponents<T>()
         {
-            return SceneObjects().SelectMany(g => g.components.ToArray()).Where(c => !c.destroyed).OfType<T>().ToList();
+            return Kept(() => SceneObjects().SelectMany(g => g.components.ToArray()).Where(c => !c.destroyed).OfType<T>().ToList());
         }
 
         public static void Invoke(Component owner, float delaySeconds, Action action) { invokes.Add((owner, TimeD + delaySeconds, action)); }
@@ -78,6 +94,7 @@ namespace UnityEngine
             foreach (GameObject g in SceneObjects())
                 foreach (Component c in g.components.ToArray())
                     if (c is Behaviour b && g.activeInHierarchy && Live(b)) Wake(b);
+            Output("Scene " + name + (EditMode ? " (editor)" : "") + " loaded");
             if (EditMode) ValidateAll();
             else Photon.Pun.PhotonNetwork.OnSceneLoaded();
         }
@@ -164,6 +181,7 @@ namespace UnityEngine
 
         internal static void ActivationChanged(GameObject g, List<Behaviour> before)
         {
+            Version++;
             foreach (Behaviour b in g.AllBehaviours().ToList())
             {
                 bool now = b.gameObject.activeInHierarchy;
@@ -174,6 +192,7 @@ namespace UnityEngine
 
         internal static void EnabledChanged(Behaviour b)
         {
+            Version++;
             if (!b.enabled) Sleep(b);
             else if (b.gameObject.activeInHierarchy && b.gameObject.InScene && !loading && Live(b)) Wake(b);
         }
@@ -307,6 +326,7 @@ namespace UnityEngine
         internal static void DestroyNow(Object obj)
         {
             if (!obj) return;
+            Version++;
             if (obj is GameObject g)
             {
                 List<GameObject> tree = new List<GameObject>();
@@ -373,7 +393,7 @@ namespace UnityEngine
                     c.OnCreated();
                 }
             }
-            finally { loading = wasLoading; BuildingAssets = wasAssets; }
+            finally { loading = wasLoading; BuildingAssets = wasAssets; Version++; }
             if (!loading && copy.InScene)
                 foreach (Behaviour b in copy.AllBehaviours().ToList())
                     if (b.gameObject.activeInHierarchy && Live(b)) Wake(b);

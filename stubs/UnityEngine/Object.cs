@@ -124,6 +124,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
+            Engine.Version++;
             Engine.FillSerializedDefaults(c);
             c.OnCreated();
             return c;

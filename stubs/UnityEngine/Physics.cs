@@ -20,7 +20,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
+        private bool isEnabled = true;
+        public bool enabled { get { return isEnabled; } set { if (isEnabled != value) Engine.Version++; isEnabled = value; } }
         public bool isTrigger;
 
         public virtual Bounds bounds { get { return Box(Vector3.zero, Vector3.one); } }
@@ -38,19 +39,26 @@ namespace UnityEngine
 
         internal virtual bool Contains(Vector3 p)
         {
-            Bounds b = bounds;
+            Bounds b = FrameBounds;
             return p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
         }
 
-        internal virtual bool Intersect(Ray ray, out float distance) { return bounds.IntersectRay(ray, out distance); }
+        internal virtual bool Intersect(Ray ray, out float distance) { return FrameBounds.IntersectRay(ray, out distance); }
 
-        internal virtual bool Overlaps(Collider other, float eps = 0f)
+        [NonSerialized] Bounds frameBounds;
+        [NonSerialized] int boundsFrame = -1;
+
+        /// <summary>The world box as it was when first asked this frame.</summary>
+        internal Bounds FrameBounds
         {
-            if (other is SphereCollider s) return s.Overlaps(this, eps);
-            Bounds a = bounds, b = other.bounds;
-            return a.min.x < b.max.x - eps && a.max.x > b.min.x + eps && a.min.y < b.max.y - eps && a.max.y > b.min.y + eps
-                && a.min.z < b.max.z - eps && a.max.z > b.min.z + eps;
+            get
+            {
+                if (boundsFrame != Engine.FrameCount) { frameBounds = bounds; boundsFrame = Engine.FrameCount; }
+                return frameBounds;
+            }
         }
+
+        internal void Moved() { boundsFrame = -1; }
     }
 
     public class BoxCollider : Collider
@@ -73,28 +81,18 @@ namespace UnityEngine
 
         public override Bounds bounds { get { return new Bounds(WorldCenter, Vector3.one * WorldRadius * 2); } }
 
-        internal override bool Contains(Vector3 p) { return (p - WorldCenter).sqrMagnitude < WorldRadius * WorldRadius; }
+        internal override bool Contains(Vector3 p) { return (p - FrameBounds.center).sqrMagnitude < FrameBounds.extents.x * FrameBounds.extents.x; }
 
         internal override bool Intersect(Ray ray, out float distance)
         {
-            Vector3 oc = ray.origin - WorldCenter;
-            float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - WorldRadius * WorldRadius;
+            Vector3 oc = ray.origin - FrameBounds.center;
+            float b = Vector3.Dot(oc, ray.direction), c = oc.sqrMagnitude - FrameBounds.extents.x * FrameBounds.extents.x;
             float disc = b * b - c;
             distance = 0;
             if (disc < 0) return false;
             distance = -b - Mathf.Sqrt(disc);
             if (distance < 0) distance = -b + Mathf.Sqrt(disc);
             return distance >= 0;
-        }
-
-        internal override bool Overlaps(Collider other, float eps = 0f)
-        {
-            Vector3 c = WorldCenter;
-            float r = WorldRadius - eps;
-            if (other is SphereCollider s) return (s.WorldCenter - c).sqrMagnitude < (r + s.WorldRadius) * (r + s.WorldRadius);
-            Bounds b = other.bounds;
-            Vector3 nearest = new Vector3(Mathf.Clamp(c.x, b.min.x, b.max.x), Mathf.Clamp(c.y, b.min.y, b.max.y), Mathf.Clamp(c.z, b.min.z, b.max.z));
-            return (nearest - c).sqrMagnitude < r * r;
         }
     }
 
@@ -134,31 +132,35 @@ namespace UnityEngine
             {
                 Vector3 before = transform.position;
                 transform.position = before + axis * Vector3.Dot(motion, axis);
+                if (Blocker() == null) continue;
+                transform.position += Vector3.up * stepOffset;
                 if (Blocker() != null) { transform.position = before; flags |= CollisionFlags.Sides; }
             }
             if (motion.y != 0)
             {
                 Vector3 before = transform.position;
                 transform.position = before + Vector3.up * motion.y;
-                Collider below = Blocker();
-                if (below != null && motion.y < 0)
+                List<Collider> hit = Blockers();
+                if (hit.Count > 0 && motion.y < 0)
                 {
-                    transform.position += Vector3.up * (below.bounds.max.y - bounds.min.y);
+                    transform.position += Vector3.up * (hit.Max(c => c.FrameBounds.max.y) - bounds.min.y);
                     if (Blocker() != null) transform.position = before;
                     isGrounded = true;
                     flags |= CollisionFlags.Below;
                 }
-                else if (below != null) { transform.position = before; flags |= CollisionFlags.Above; }
+                else if (hit.Count > 0) { transform.position = before; flags |= CollisionFlags.Above; }
             }
             velocity = (transform.position - start) / Time.deltaTime;
+            Moved();
             return flags;
         }
 
-        Collider Blocker()
+        Collider Blocker() { return Blockers().FirstOrDefault(); }
+
+        List<Collider> Blockers()
         {
-            foreach (Collider c in Physics.Colliders())
-                if (!c.isTrigger && !c.transform.IsChildOf(transform) && Overlaps(c, 1e-3f)) return c;
-            return null;
+            Bounds own = bounds;
+            return Physics.Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && Physics.Overlap(this, own, c, c.FrameBounds, 1e-3f)).ToList();
         }
     }
 
@@ -186,7 +188,13 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        internal static List<Collider> Colliders() { return Engine.SceneComponents<Collider>().Where(c => c.Live).ToList(); }
+        static (int version, List<Collider> list) live;
+
+        internal static List<Collider> Colliders()
+        {
+            if (live.list == null || live.version != Engine.Version) live = (Engine.Version, Engine.SceneComponents<Collider>().Where(c => c.Live).ToList());
+            return live.list;
+        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
@@ -238,23 +246,26 @@ namespace UnityEngine
                 if (body.drag > 0) body.velocity *= Mathf.Clamp01(1 - body.drag * Time.fixedDeltaTime);
                 Vector3 before = body.transform.position;
                 body.transform.position = before + body.velocity * Time.fixedDeltaTime;
-                if (Solid(body) is Collider own && all.Any(c => !c.isTrigger && !c.transform.IsChildOf(body.transform) && own.Overlaps(c, 1e-3f)))
+                Collider own = Solid(body);
+                Bounds ownBounds = own != null ? own.bounds : new Bounds();
+                if (own != null && all.Any(c => !c.isTrigger && !(c is CharacterController) && !c.transform.IsChildOf(body.transform) && Overlap(own, ownBounds, c, c.FrameBounds, 1e-3f)))
                 {
                     body.transform.position = before;
                     body.velocity = Vector3.zero;
                 }
+                foreach (Collider c in body.GetComponentsInChildren<Collider>()) c.Moved();
             }
 
-            all = Colliders();
+            Dictionary<Collider, Component> bodies = all.ToDictionary(c => c, c => Body(c));
             HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
             foreach (Collider a in all)
             {
-                if (Body(a) == null) continue;
+                if (bodies[a] == null) continue;
                 foreach (Collider b in all)
                 {
-                    if (a == b || (!a.isTrigger && !b.isTrigger) || Body(a) == Body(b)) continue;
+                    if (a == b || (!a.isTrigger && !b.isTrigger) || bodies[a] == bodies[b]) continue;
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
-                    if (!now.Contains(pair) && a.Overlaps(b)) now.Add(pair);
+                    if (!now.Contains(pair) && Overlap(a, a.FrameBounds, b, b.FrameBounds, 0f)) now.Add(pair);
                 }
             }
             foreach (var pair in now)
@@ -262,6 +273,22 @@ namespace UnityEngine
             foreach (var pair in touching)
                 if (!now.Contains(pair) && pair.Item1.Live && pair.Item2.Live) Send(pair, "OnTriggerExit");
             touching = now;
+        }
+
+        /// <summary>Boxes overlap, or a sphere (its bounds' centre and half width) meets a box or a sphere.</summary>
+        internal static bool Overlap(Collider a, Bounds ba, Collider b, Bounds bb, float eps)
+        {
+            if (b is SphereCollider && !(a is SphereCollider)) return Overlap(b, bb, a, ba, eps);
+            if (a is SphereCollider)
+            {
+                float r = ba.extents.x - eps;
+                if (b is SphereCollider) return (bb.center - ba.center).sqrMagnitude < (r + bb.extents.x) * (r + bb.extents.x);
+                Vector3 c = ba.center;
+                Vector3 nearest = new Vector3(Mathf.Clamp(c.x, bb.min.x, bb.max.x), Mathf.Clamp(c.y, bb.min.y, bb.max.y), Mathf.Clamp(c.z, bb.min.z, bb.max.z));
+                return (nearest - c).sqrMagnitude < r * r;
+            }
+            return ba.min.x < bb.max.x - eps && ba.max.x > bb.min.x + eps && ba.min.y < bb.max.y - eps && ba.max.y > bb.min.y + eps
+                && ba.min.z < bb.max.z - eps && ba.max.z > bb.min.z + eps;
         }
 
         static Component Body(Collider c)

@@ -83,6 +83,7 @@ namespace UnityEngine
             if (parentTransform != null) parentTransform.Children.Remove(this);
             parentTransform = newParent;
             if (newParent != null) newParent.Children.Add(this);
+            Engine.Version++;
             if (worldPositionStays)
             {
                 position = pos;
