@@ -98,7 +98,7 @@ namespace Host
         // ---- building blocks ----
         public static Material Mat(Color c, string shader = "Standard")
         {
-            Material m = new Material(Shader.Find(shader));
+            Material m = new Material(Shader.Find(shader)) { name = "Plain" };
             m.color = c;
             return m;
         }

@@ -54,7 +54,7 @@ namespace Host
                 case "edit": Engine.EditMode = true; Engine.LoadSceneNow(Engine.ActiveScene); return true;
                 case "play": Engine.EnterPlayMode(); Engine.Output("Play mode"); return true;
                 case "set": Set(w); return true;
-                case "select": Engine.Selected = FindObject(w[1]) as GameObject; Engine.Output("Selected " + (Engine.Selected ? Engine.Selected.name : "nothing")); return true;
+                case "select": Engine.Selected = FindObject(w[1]) as GameObject; Inspect(Engine.Selected); return true;
                 case "show": Show(); return true;
                 default: return false;
             }
@@ -129,6 +129,41 @@ namespace Host
             if (type == typeof(Color)) { float[] v = n(); return new Color(v[0], v[1], v[2], v.Length > 3 ? v[3] : 1f); }
             if (typeof(UnityEngine.Object).IsAssignableFrom(type)) return FindObject(text);
             throw new ArgumentException("cannot set a " + type.Name);
+        }
+
+        /// <summary>The inspector of the selection: its transform, then each component's serialized fields.</summary>
+        static void Inspect(GameObject g)
+        {
+            if (!g) { Engine.Output("Selected nothing"); return; }
+            Transform t = g.transform;
+            Engine.Output("Selected " + g.name + (g.activeSelf ? "" : " (inactive)") + ": position " + t.position + ", rotation " + t.eulerAngles + ", scale " + t.localScale
+                + ", children [" + string.Join(", ", t.Cast<Transform>().Select(c => c.name)) + "]");
+            foreach (Component c in g.GetComponents<Component>().Where(c => !(c is Transform)))
+            {
+                List<string> values = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.Name != "hideFlags").Select(f => f.Name + " " + Format(f.GetValue(c), 0)).ToList();
+                if (c is Renderer r)
+                {
+                    values.Add("materials " + Format(r.sharedMaterials, 0));
+                    for (int i = 0; i < r.sharedMaterials.Length; i++)
+                    {
+                        MaterialPropertyBlock block = new MaterialPropertyBlock();
+                        r.GetPropertyBlock(block, i);
+                        if (!block.isEmpty) values.Add("block " + i + " _Color " + block.GetColor("_Color"));
+                    }
+                }
+                Engine.Output("  " + c.GetType().Name + ": " + string.Join(", ", values));
+            }
+        }
+
+        static string Format(object v, int depth)
+        {
+            if (v == null || (v is UnityEngine.Object o && !o)) return "None";
+            if (v is UnityEngine.Object named) return named.name;
+            if (v is string || v.GetType().IsPrimitive || v.GetType().IsEnum || v.GetType().IsValueType) return Convert.ToString(v, Inv);
+            if (v is IEnumerable list) return "[" + string.Join(", ", list.Cast<object>().Select(x => Format(x, depth + 1))) + "]";
+            if (depth > 1) return v.GetType().Name;
+            return "{" + string.Join(", ", v.GetType().GetFields().Select(f => f.Name + " " + Format(f.GetValue(v), depth + 1))) + "}";
         }
 
         static void Show()

@@ -48,6 +48,19 @@ namespace Host
             Button("Join", join.transform, new Vector2(0, 0), launcher.Join);
             Button("Start", lobby.transform, new Vector2(0, -200), launcher.StartGame);
             Chat(ui.transform);
+            EditorTools();
+        }
+
+        /// <summary>Objects that carry the editor tools (they act in the editor: `--edit`).</summary>
+        static void EditorTools()
+        {
+            CreateLevelPrefab creator = new GameObject("Level Creator").AddComponent<CreateLevelPrefab>();
+            creator.defaultLevel = (GameObject)AssetDatabase.Assets["Assets/Do Not Edit OR Delete/Default Level.prefab"];
+            SnapNScale snap = Cube("Snap Cube", null, new Vector3(20, 192, 0), Vector3.one, Color.white, false).AddComponent<SnapNScale>();
+            (snap.xPos, snap.yPos) = (20, 192);
+            SetAsLastScript last = new GameObject("Last Object").AddComponent<SetAsLastScript>();
+            last.myChildren.Add(Obj("Listed Child", last.transform, Vector3.zero).transform);
+            Obj("Unlisted Child", last.transform, Vector3.zero);
         }
 
         static void GameIsland()
