@@ -118,6 +118,7 @@ namespace Host
             BoxCollider stormVolume = circle.AddComponent<BoxCollider>();
             stormVolume.isTrigger = true;
             stormVolume.size = new Vector3(1, 10, 1);
+            circle.layer = LayerMask.NameToLayer("Ignore Raycast");   // the map's pin, aiming and the drop rays pass through
             View(circle);
             CircleScript circleScript = circle.AddComponent<CircleScript>();
             circleScript.stormTimes = new List<int> { 60, 45, 30, 20, 15 };
@@ -171,6 +172,7 @@ namespace Host
                 BoxCollider volume = Obj("Prompt Volume " + i, null, new Vector3(72 + 10 * i, 1, 112)).AddComponent<BoxCollider>();
                 volume.isTrigger = true;
                 volume.size = new Vector3(6, 4, 6);
+                volume.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast"); // aiming (cast, drain) passes through
                 volume.gameObject.AddComponent<PopUpPrompt>().tootNum = i;
             }
             new GameObject("Level Tester").AddComponent<LevelTester>().testPlayer = TestPlayer;
