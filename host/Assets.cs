@@ -205,6 +205,7 @@ namespace Host
             g.AddComponent<CharacterController>();
             Animator anim = g.AddComponent<Animator>();
             anim.AddEvent("LeftClick", "AnimCast");
+            anim.AddEvent("Charged=false", "AnimCast", 0.1f); // a charged wand casts on release
             anim.AddEvent("Drink", "DrankPotion", 0.5f);
             Obj("Body", g.transform, Vector3.zero).AddComponent<SkinnedMeshRenderer>().sharedMaterial = Mat(Color.white);
             GameObject neck = Obj("Neck Pivot", g.transform, new Vector3(0, 0.8f, 0));
@@ -269,7 +270,7 @@ namespace Host
             return level;
         }
 
-        static void PlaceItem(GameObject prefab, Transform parent, Vector3 localPosition)
+        public static void PlaceItem(GameObject prefab, Transform parent, Vector3 localPosition)
         {
             GameObject item = UnityEngine.Object.Instantiate(prefab, parent);
             item.name = prefab.name;

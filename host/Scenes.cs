@@ -27,6 +27,11 @@ namespace Host
             GameObject rock = Cube("Lobby Rock", null, new Vector3(0, 193, 12), Vector3.one * 4, new Color(0.8f, 0.3f, 0.2f), true);
             rock.AddComponent<ColorChanger>();
             rock.AddComponent<MaterialDrainValue>();
+            // Below the lobby: a player who walks off its edge is put back above it.
+            BoxCollider outOfBounds = Obj("Out Of Bounds", null, new Vector3(0, 150, 0)).AddComponent<BoxCollider>();
+            outOfBounds.isTrigger = true;
+            outOfBounds.size = new Vector3(1000, 20, 1000);
+            outOfBounds.gameObject.AddComponent<OutOfBounds>();
             CameraPivot();
             GameGenerator generator = Generator(new Vector3(-30, 190, -30), new Vector3(60, 20, 60));
 
@@ -135,6 +140,8 @@ namespace Host
             reach.isTrigger = true;
             reach.size = new Vector3(3, 4, 4);
             chest.AddComponent<LootChestScript>();
+            // Six Mini potions in a row beside the chest, all in reach from (9.25, 0, 20): a Mini stack holds five.
+            for (int i = 0; i < 6; i++) PlaceItem(Potions[0], null, new Vector3(8 + 0.5f * i, 0.3f, 21.5f));
 
             GameObject disco = Cube("Disco Ball", null, new Vector3(0, 20, 0), Vector3.one * 3, Color.white, false);
             DiscoBall discoBall = disco.AddComponent<DiscoBall>();

@@ -21,6 +21,7 @@ namespace Photon.Pun
 
         static readonly List<Action> pending = new List<Action>();
         static int localViewCount;
+        static bool avatarsPending;
         static ServerSettings settings;
 
         public static bool IsConnected { get; private set; }
@@ -140,6 +141,11 @@ namespace Photon.Pun
             int actor = LocalPlayer.ActorNumber;
             GameObject copy = Spawn(prefabName, position, rotation, actor, actor * 1000 + localViewCount + 1);
             if (copy) localViewCount += copy.GetComponentsInChildren<PhotonView>(true).Length;
+            if (copy && prefabName == "player" && avatarsPending)
+            {
+                avatarsPending = false;
+                RemoteClients.SpawnAvatars();
+            }
             return copy;
         }
 
@@ -207,8 +213,10 @@ namespace Photon.Pun
             foreach (Action action in batch) action();
         }
 
-        /// <summary>Called by the engine after it built a new scene: the other players' avatars spawn again.</summary>
-        internal static void OnSceneLoaded() { RemoteClients.SpawnAvatars(); }
+        /// <summary>Called by the engine after it built a new scene. The other clients run the same scene scripts, so
+        /// their avatars spawn again when this client's "player" does (not before, as a remote avatar seen before the
+        /// local one would be taken for a player to spectate).</summary>
+        internal static void OnSceneLoaded() { avatarsPending = true; }
 
         /// <summary>Back to the fresh offline state (Engine.Reset calls this).</summary>
         public static void Reset()
@@ -220,6 +228,7 @@ namespace Photon.Pun
             pending.Clear();
             SentRpcs.Clear();
             localViewCount = 0;
+            avatarsPending = false;
             settings = null;
             RemoteClients.Clear();
         }

@@ -9,7 +9,8 @@
 //                                                an RPC from that view's owner runs on that view here; arguments
 //                                                are converted (strings too: "x,y,z", "a,b,c", "-", true, enum names)
 //   Player Find(string nickName), GameObject Avatar(string nickName)
-// After every scene load the avatars of the remote players still in the game (remaining not false) spawn again.
+// After a scene load the avatars of the remote players still in the game (remaining not false) spawn again when this
+// client's own "player" spawns there.
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;

@@ -139,8 +139,9 @@ namespace UnityEngine
             if (motion.y != 0)
             {
                 Vector3 before = transform.position;
+                float fromBottom = bounds.min.y;
                 transform.position = before + Vector3.up * motion.y;
-                List<Collider> hit = Blockers();
+                List<Collider> hit = Blockers(fromBottom);
                 if (hit.Count > 0 && motion.y < 0)
                 {
                     transform.position += Vector3.up * (hit.Max(c => c.FrameBounds.max.y) - bounds.min.y);
@@ -157,9 +158,12 @@ namespace UnityEngine
 
         Collider Blocker() { return Blockers().FirstOrDefault(); }
 
-        List<Collider> Blockers()
+        /// <summary>The solid colliders in the way; a fall from fromBottom sweeps the whole way down, so a fast one
+        /// cannot pass through a thin floor.</summary>
+        List<Collider> Blockers(float fromBottom = float.NegativeInfinity)
         {
             Bounds own = bounds;
+            if (own.max.y < fromBottom) own.max = new Vector3(own.max.x, fromBottom, own.max.z);
             return Physics.Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && Physics.Overlap(this, own, c, c.FrameBounds, 1e-3f)).ToList();
         }
     }

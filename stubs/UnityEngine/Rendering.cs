@@ -336,7 +336,8 @@ namespace UnityEngine
         /// <summary>Every trigger set so far, in order.</summary>
         public IReadOnlyList<string> TriggersSet { get { return triggersSet; } }
 
-        /// <summary>Host: on a prefab, "after trigger X, send message M after delay seconds".</summary>
+        /// <summary>Host: on a prefab, "after trigger X, send message M after delay seconds"; X may also be "Bool=false"
+        /// (or =true): the clip that plays when that bool changes to that value.</summary>
         public void AddEvent(string trigger, string message, float delay = 0.2f)
         {
             events.Add(new TriggerEvent { trigger = trigger, message = message, delay = delay });
@@ -345,6 +346,11 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             triggersSet.Add(name);
+            SendEvents(name);
+        }
+
+        void SendEvents(string name)
+        {
             if (!enabled || !gameObject.activeInHierarchy) return;
             foreach (TriggerEvent e in events)
             {
@@ -354,7 +360,12 @@ namespace UnityEngine
             }
         }
 
-        public void SetBool(string name, bool value) { bools[name] = value; }
+        public void SetBool(string name, bool value)
+        {
+            bool changed = GetBool(name) != value;
+            bools[name] = value;
+            if (changed) SendEvents(name + "=" + (value ? "true" : "false"));
+        }
         public bool GetBool(string name) { bool v; return bools.TryGetValue(name, out v) && v; }
         public void SetFloat(string name, float value) { floats[name] = value; }
         public float GetFloat(string name) { float v; return floats.TryGetValue(name, out v) ? v : 0f; }
