@@ -43,7 +43,7 @@ public class Projectile : MonoBehaviour {
             float playerHealthBeforeProjHit = playerBase.playerHealth;
 
             PhotonView shooterView = PhotonView.Find(OwnerViewID);
-            bool dead = playerBase.DoDamage(damage, playerBase);
+            bool dead = playerBase.DoDamage(damage, shooterView ? shooterView.GetComponent<PlayerBase>() : null);
 
             PhotonDebugger.IncrementNumberOfMessages("projectile hit");
             // Damage is already applied here. The RPC and the direct call then report the hit,
