@@ -20,14 +20,6 @@ public class ChatGui : MonoBehaviour
         if (CurrentChannelText) CurrentChannelText.text = string.Join("\n", new[] { channelName }.Concat(Messages(channelName)));
     }
 
-    /// <summary>Host/tests: a message from sender arrives in channelName (shown at once if it is selected).</summary>
-    public void AddMessage(string channelName, string sender, string message)
-    {
-        List<string> list;
-        if (!channels.TryGetValue(channelName, out list)) channels[channelName] = list = new List<string>();
-        list.Add(sender + ": " + message);
-        if (channelName == selectedChannelName) ShowChannel(channelName);
-    }
 
     /// <summary>The channel's messages as shown, "sender: message".</summary>
     public IReadOnlyList<string> Messages(string channelName)

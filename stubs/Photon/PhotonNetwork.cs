@@ -84,7 +84,6 @@ namespace Photon.Pun
                 if (!IsConnected || InRoom) return;
                 CurrentRoom = new Room(string.IsNullOrEmpty(roomName) ? "Room" : roomName, roomOptions == null ? 0 : roomOptions.MaxPlayers);
                 CurrentRoom.Players[LocalPlayer.ActorNumber] = LocalPlayer;
-                Callbacks(c => c.OnCreatedRoom());
                 Callbacks(c => c.OnJoinedRoom());
             });
             return true;
@@ -105,7 +104,6 @@ namespace Photon.Pun
                 if (!IsConnected) return;
                 if (InRoom) LeaveNow();
                 IsConnected = false;
-                Callbacks(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             });
         }
 
@@ -126,7 +124,6 @@ namespace Photon.Pun
                 if (view.ownerActorNr != 0) UnityEngine.Object.Destroy(view.gameObject);
             RemoteClients.Clear();
             CurrentRoom = null;
-            Callbacks(c => c.OnLeftRoom());
         }
 
         // ---- networked objects ----
@@ -199,11 +196,6 @@ namespace Photon.Pun
             }
         }
 
-        /// <summary>Property changes are applied at once; in a room their callbacks come in the next Tick.</summary>
-        internal static void AfterPropertiesChange(Action<MonoBehaviourPunCallbacks> call)
-        {
-            if (InRoom) pending.Add(() => Callbacks(call));
-        }
 
         /// <summary>Called by the engine at the end of every frame.</summary>
         internal static void Tick()

@@ -136,15 +136,8 @@ namespace Photon.Pun
     public class MonoBehaviourPunCallbacks : MonoBehaviourPun
     {
         public virtual void OnConnectedToMaster() { }
-        public virtual void OnCreatedRoom() { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRandomFailed(short returnCode, string message) { }
-        public virtual void OnLeftRoom() { }
-        public virtual void OnDisconnected(DisconnectCause cause) { }
-        public virtual void OnPlayerEnteredRoom(Player newPlayer) { }
-        public virtual void OnPlayerLeftRoom(Player otherPlayer) { }
-        public virtual void OnPlayerPropertiesUpdate(Player targetPlayer, Hashtable changedProps) { }
-        public virtual void OnRoomPropertiesUpdate(Hashtable propertiesThatChanged) { }
     }
 
     public static class PhotonViewExtensions

@@ -1,4 +1,4 @@
-// Stand-in for Photon Realtime's room model and ExitGames' Hashtable: Player, Room, RoomOptions, DisconnectCause,
+// Stand-in for Photon Realtime's room model and ExitGames' Hashtable: Player, Room, RoomOptions,
 // AppSettings, Hashtable, and the Photon.Pun.UtilityScripts namespace the scripts import.
 using System;
 using System.Collections.Generic;
@@ -38,8 +38,7 @@ namespace Photon.Realtime
         public bool SetCustomProperties(Hashtable propertiesToSet)
         {
             if (propertiesToSet == null) return false;
-            Hashtable changed = Merge(CustomProperties, propertiesToSet);
-            PhotonNetwork.AfterPropertiesChange(c => c.OnPlayerPropertiesUpdate(this, changed));
+            Merge(CustomProperties, propertiesToSet);
             return true;
         }
 
@@ -86,8 +85,7 @@ namespace Photon.Realtime
         public bool SetCustomProperties(Hashtable propertiesToSet)
         {
             if (propertiesToSet == null) return false;
-            Hashtable changed = Player.Merge(CustomProperties, propertiesToSet);
-            PhotonNetwork.AfterPropertiesChange(c => c.OnRoomPropertiesUpdate(changed));
+            Player.Merge(CustomProperties, propertiesToSet);
             return true;
         }
     }
@@ -97,7 +95,6 @@ namespace Photon.Realtime
         public int MaxPlayers;   // 0: no limit
     }
 
-    public enum DisconnectCause { None, DisconnectByClientLogic, DisconnectByServerLogic, ClientTimeout, ServerTimeout }
 
     [Serializable]
     public class AppSettings

@@ -1,10 +1,9 @@
 // Stand-in for the other players' game clients in the room (the host's join/defeat/rpc commands and the tests play
 // them). Public API:
-//   Player RemoteClients.Join(string nickName)   a player joins (actor 2, 3, ...; READY and remaining true),
-//                                                OnPlayerEnteredRoom runs, its avatar spawns (Resources "player",
-//                                                IsMine false, ViewID actor*1000+1) near (5*actor, 1, 0)
+//   Player RemoteClients.Join(string nickName)   a player joins (actor 2, 3, ...; READY and remaining true), its
+//                                                avatar spawns (Resources "player", IsMine false, ViewID actor*1000+1)
+//                                                near (5*actor, 1, 0)
 //   bool Defeat(string nickName)                 its remaining turns false and its avatar is destroyed
-//   bool Leave(string nickName)                  it leaves: its objects go, OnPlayerLeftRoom runs
 //   bool ReceiveRpc(int viewId, string method, params object[] args)
 //                                                an RPC from that view's owner runs on that view here; arguments
 //                                                are converted (strings too: "x,y,z", "a,b,c", "-", true, enum names)
@@ -33,7 +32,6 @@ namespace Photon.Pun
             player.CustomProperties["READY"] = true;
             player.CustomProperties["remaining"] = true;
             room.Players[player.ActorNumber] = player;
-            PhotonNetwork.Callbacks(c => c.OnPlayerEnteredRoom(player));
             SpawnAvatar(player);
             return player;
         }
@@ -49,17 +47,6 @@ namespace Photon.Pun
             return true;
         }
 
-        public static bool Leave(string nickName)
-        {
-            Player player = Known(nickName, "leave");
-            if (player == null) return false;
-            PhotonNetwork.CurrentRoom.Players.Remove(player.ActorNumber);
-            foreach (PhotonView view in Engine.SceneComponents<PhotonView>())
-                if (view.ownerActorNr == player.ActorNumber) Object.Destroy(view.gameObject);
-            avatars.Remove(player.ActorNumber);
-            PhotonNetwork.Callbacks(c => c.OnPlayerLeftRoom(player));
-            return true;
-        }
 
         public static bool ReceiveRpc(int viewId, string method, params object[] args)
         {

@@ -517,12 +517,9 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return Engine.DeltaTime; } }
-        public static float unscaledDeltaTime { get { return Engine.DeltaTime; } }
         public static float fixedDeltaTime { get { return Engine.DeltaTime; } }
         public static float time { get { return Engine.Time; } }
         public static float unscaledTime { get { return Engine.Time; } }
-        public static float realtimeSinceStartup { get { return Engine.Time; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
         public static float timeScale = 1f;
     }
 
@@ -546,7 +543,6 @@ namespace UnityEngine
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Environment", "Level Editor" };
         public int value;
         public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName) is int i && i >= 0 && layerName != "" ? i : -1; }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
     }
 
     public static class Resources
@@ -562,8 +558,6 @@ namespace UnityEngine
     {
         public static Color color;
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 }
 

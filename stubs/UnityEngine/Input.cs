@@ -45,11 +45,8 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return current.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return current.Contains(key) && !previous.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !current.Contains(key) && previous.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
-        public static bool anyKey { get { return current.Count > 0; } }
         public static bool anyKeyDown { get { foreach (KeyCode k in current) if (!previous.Contains(k)) return true; return false; } }
 
         static KeyCode[] Button(string buttonName)

@@ -83,7 +83,6 @@ public struct Vector3
     public static Vector3 Min(Vector3 a, Vector3 b) => new(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
     public static Vector3 Max(Vector3 a, Vector3 b) => new(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
     public static Vector3 Project(Vector3 v, Vector3 n) => Dot(n, n) < 1e-12f ? zero : n * (Dot(v, n) / Dot(n, n));
-    public static Vector3 ProjectOnPlane(Vector3 v, Vector3 n) => v - Project(v, n);
     // Unsigned angle in degrees.
     public static float Angle(Vector3 a, Vector3 b)
     {
@@ -249,7 +248,6 @@ public struct Quaternion
     }
 
     public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Mix(a, b, t, false);
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => Mix(a, b, t, true);
     static Quaternion Mix(Quaternion a, Quaternion b, float t, bool arc)
     {
         t = Mathf.Clamp01(t); a = Normalize(a); b = Normalize(b);
@@ -289,7 +287,6 @@ public static class Mathf
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
 
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
@@ -302,21 +299,11 @@ public static class Mathf
     public static float Round(float f) => (float)Math.Round(f);
     public static int RoundToInt(float f) => (int)Math.Round(f);
     public static float Floor(float f) => (float)Math.Floor(f);
+    public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static float Ceil(float f) => (float)Math.Ceiling(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     // 1 for zero and positive, -1 for negative.
     public static float Sign(float f) => f >= 0 ? 1f : -1f;
 
-    public static bool Approximately(float a, float b) =>
-        Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), 1e-44f);
-    public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
-    // Shortest signed difference from current to target, in -180..180.
-    public static float DeltaAngle(float current, float target)
-    {
-        float d = Repeat(target - current, 360);
-        return d > 180 ? d - 360 : d;
-    }
 }
 
 public struct Color
@@ -331,7 +318,6 @@ public struct Color
     public static Color green => new(0, 1, 0, 1);
     public static Color blue => new(0, 0, 1, 1);
     public static Color gray => new(0.5f, 0.5f, 0.5f, 1);
-    public static Color grey => gray;
     public static Color clear => new(0, 0, 0, 0);
     public static Color yellow => new(1, 0.92f, 0.016f, 1);
     public static Color cyan => new(0, 1, 1, 1);
@@ -363,18 +349,6 @@ public struct Color
     }
     public static Color HSVToRGB(float h, float s, float v) => HSVToRGB(h, s, v, true);
 
-    public static void RGBToHSV(Color c, out float h, out float s, out float v)
-    {
-        float max = Math.Max(c.r, Math.Max(c.g, c.b)), min = Math.Min(c.r, Math.Min(c.g, c.b)), d = max - min;
-        v = max;
-        s = max > 0 ? d / max : 0;
-        if (d <= 0) { h = 0; return; }
-        if (max == c.r) h = (c.g - c.b) / d;
-        else if (max == c.g) h = 2 + (c.b - c.r) / d;
-        else h = 4 + (c.r - c.g) / d;
-        h /= 6;
-        if (h < 0) h += 1;
-    }
 
     public override bool Equals(object o) => o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -428,13 +402,7 @@ public struct Bounds
         Vector3 a = min, b = max;
         return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
     }
-    public bool Intersects(Bounds o)
-    {
-        Vector3 a = min, b = max, oa = o.min, ob = o.max;
-        return a.x <= ob.x && b.x >= oa.x && a.y <= ob.y && b.y >= oa.y && a.z <= ob.z && b.z >= oa.z;
-    }
     public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
-    public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
 
     // Distance along the ray to where it enters the box; 0 when the origin is inside.
     public bool IntersectRay(Ray ray, out float distance)
@@ -503,5 +471,4 @@ public static class Random
             return new((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
         }
     }
-    public static Vector3 insideUnitSphere => onUnitSphere * (float)Math.Cbrt(value);
 }

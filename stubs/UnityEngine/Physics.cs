@@ -15,7 +15,6 @@ namespace UnityEngine
         public float distance;
         public Collider collider;
         public Transform transform { get { return collider ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider ? collider.attachedRigidbody : null; } }
     }
 
     public class Collider : Component
@@ -106,7 +105,6 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        public bool convex;
         public override Bounds bounds
         {
             get { Renderer r = GetComponent<Renderer>(); return r ? r.bounds : Box(Vector3.zero, Vector3.one); }
@@ -170,7 +168,7 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity, angularVelocity;
+        public Vector3 velocity;
         public float mass = 1f, drag;
         public bool useGravity = true, isKinematic;
 

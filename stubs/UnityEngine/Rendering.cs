@@ -233,14 +233,12 @@ namespace UnityEngine
             positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) { return positions[index]; }
     }
 
     public class Light : Behaviour
     {
         public Color color = Color.white;
         public float range = 10f;
-        public float intensity = 1f;
     }
 
     public class Camera : Behaviour
@@ -249,7 +247,6 @@ namespace UnityEngine
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
         public RenderTexture targetTexture;
         float aspectOverride = -1f;
 

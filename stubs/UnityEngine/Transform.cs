@@ -21,7 +21,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.parent != null) t = t.parent; return t; } }
         public int childCount { get { return Children.Count; } }
         public Transform GetChild(int index) { return Children[index]; }
-        public int GetSiblingIndex() { return parentTransform != null ? parentTransform.Children.IndexOf(this) : 0; }
 
         public IEnumerator GetEnumerator() { return new List<Transform>(Children).GetEnumerator(); }
 
@@ -50,7 +49,6 @@ namespace UnityEngine
         public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -67,12 +65,6 @@ namespace UnityEngine
 
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
-        public void LookAt(Transform target) { LookAt(target.position); }
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir != Vector3.zero) rotation = Quaternion.LookRotation(dir);
-        }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
