@@ -256,7 +256,7 @@ namespace Host
         {
             GameObject level = new GameObject(name);
             Cube("Ground", level.transform, new Vector3(0, -0.5f, 0), new Vector3(380, 1, 380), new Color(0.2f, 0.6f, 0.2f), true);
-            GameObject rock = Cube("Rock", level.transform, new Vector3(10, 2, 10), Vector3.one * 4, new Color(0.5f + 0.05f * n, 0.3f, 0.2f), true);
+            GameObject rock = Cube("Rock", level.transform, new Vector3(10, 5, 10), Vector3.one * 10, new Color(0.5f + 0.05f * n, 0.3f, 0.2f), true);
             rock.AddComponent<ColorChanger>();
             if (n % 2 == 1)
             {

@@ -78,19 +78,22 @@ namespace Game.Tests
         {
             Lobby();
             Match("Extraordinary Orb Wand", 0, 0, "Bob");
-            Me.buildEnergies.list.Add(new Energy(Color.red, 25));
-            Run("press E", "frames 2", "press Q", "hold K", "frames 8", "release K", "press Alpha2",
-                "axis \"Mouse ScrollWheel\" 1", "frames 2", "axis \"Mouse ScrollWheel\" 0", "press H", "frames 1");
+            // The wand's level has its rock 10 to the right and 5 ahead: take the wand, face the rock, drain it, step back.
+            Run("press E", "frames 2", "hold W", "frames 37", "release W", "axis \"Mouse X\" 1", "frames 18", "axis \"Mouse X\" 0",
+                "hold U", "wait 3", "release U", "frames 2", "hold S", "frames 30", "release S");
+            float energy = Me.buildEnergies.TotalEnergy();
+            Assert.InRange(energy, 12f, 13f);
+            Run("press Q", "frames 1", "press Alpha2", "axis \"Mouse ScrollWheel\" 1", "frames 3", "axis \"Mouse ScrollWheel\" 0", "press H", "frames 1");
             GridNode node = Builder.GetGridNode();
             GameObject wall = node.block;
             Run("frames 30");
             Assert.Equal("Wall Block(Clone)", wall.name);
             Assert.Equal(node.center, wall.transform.position);
-            Assert.Equal(180f, wall.transform.eulerAngles.y, 1);
-            Assert.Equal(15f, Me.buildEnergies.TotalEnergy(), 3);
-            Assert.Equal(1, Count(Invariant($"RPC NetworkBuiltObjects -> OthersBuffered ([{node.index}], [180], [2]")));
+            Assert.Equal(270f, wall.transform.eulerAngles.y, 1);
+            Assert.Equal(energy - 10, Me.buildEnergies.TotalEnergy(), 3);
+            Assert.Equal(1, Count(Invariant($"RPC NetworkBuiltObjects -> OthersBuffered ([{node.index}], [270], [2]")));
 
-            Run("press Q", "hold I", "frames 8", "release I", "press Mouse0", "frames 30");
+            Run("press Q", "frames 2", "press Mouse0", "frames 30");
             Assert.Equal(90f, wall.GetComponent<BlockHealth>().health);
             Assert.Equal(1, Count(Invariant($"[{node.index}], [10], [], [])")));
             for (int i = 0; i < 40 && wall; i++) Run("press Mouse0", "wait 0.5");
