@@ -88,14 +88,8 @@ namespace UnityEngine
 
         public bool isEmpty { get { return props.Count == 0; } }
         public void Clear() { props.Clear(); }
-        public float GetFloat(string name) { return props.Get(name, 0f); }
-        public void SetFloat(string name, float value) { props.Set(name, value); }
         public Color GetColor(string name) { return props.Get(name, new Color(0, 0, 0, 0)); }
         public void SetColor(string name, Color value) { props.Set(name, value); }
-        public Vector4 GetVector(string name) { return props.Get(name, new Vector4(0, 0, 0, 0)); }
-        public void SetVector(string name, Vector4 value) { props.Set(name, value); }
-        public Texture GetTexture(string name) { return props.Get<Texture>(name, null); }
-        public void SetTexture(string name, Texture value) { props.Set(name, value); }
     }
 
     public class Texture : Object
