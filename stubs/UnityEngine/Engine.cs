@@ -363,12 +363,6 @@ namespace UnityEngine
         // ---- Instantiate: the deep copy ----
         internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
         {
-            if (!(original is GameObject) && !(original is Component))
-            {
-                Object plain = (Object)CopyPlain(original);
-                plain.name = original.name + "(Clone)";
-                return plain;
-            }
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             bool wasLoading = loading, wasAssets = BuildingAssets;
@@ -479,15 +473,6 @@ namespace UnityEngine
             object inst = RuntimeHelpers.GetUninitializedObject(t);
             foreach (FieldInfo f in Fields(t, typeof(object)))
                 f.SetValue(inst, CopyValue(f.GetValue(v), map, depth + 1));
-            return inst;
-        }
-
-        static object CopyPlain(object v)
-        {
-            object inst = RuntimeHelpers.GetUninitializedObject(v.GetType());
-            for (Type t = v.GetType(); t != null && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(inst, f.FieldType.IsValueType || f.GetValue(v) is Object || f.GetValue(v) is string ? f.GetValue(v) : CopyValue(f.GetValue(v), new Dictionary<Object, Object>(), 0));
             return inst;
         }
 

@@ -82,7 +82,6 @@ public struct Vector3
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public static Vector3 Min(Vector3 a, Vector3 b) => new(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
     public static Vector3 Max(Vector3 a, Vector3 b) => new(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-    public static Vector3 Project(Vector3 v, Vector3 n) => Dot(n, n) < 1e-12f ? zero : n * (Dot(v, n) / Dot(n, n));
     // Unsigned angle in degrees.
     public static float Angle(Vector3 a, Vector3 b)
     {
@@ -402,7 +401,6 @@ public struct Bounds
         Vector3 a = min, b = max;
         return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
     }
-    public Vector3 ClosestPoint(Vector3 p) => Vector3.Min(Vector3.Max(p, min), max);
 
     // Distance along the ray to where it enters the box; 0 when the origin is inside.
     public bool IntersectRay(Ray ray, out float distance)
@@ -462,13 +460,5 @@ public static class Random
     public static Vector2 insideUnitCircle
     {
         get { double a = value * 2 * Math.PI, r = Math.Sqrt(value); return new((float)(Math.Cos(a) * r), (float)(Math.Sin(a) * r)); }
-    }
-    public static Vector3 onUnitSphere
-    {
-        get
-        {
-            double z = Range(-1f, 1f), a = value * 2 * Math.PI, r = Math.Sqrt(1 - z * z);
-            return new((float)(r * Math.Cos(a)), (float)(r * Math.Sin(a)), (float)z);
-        }
     }
 }

@@ -130,7 +130,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal void ReplaceTransform(Transform t) { ownTransform = t; }
 
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type)

@@ -24,7 +24,6 @@ namespace UnityEngine
         public bool isTrigger;
 
         public virtual Bounds bounds { get { return Box(Vector3.zero, Vector3.one); } }
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
 
         internal bool Live { get { return enabled && !destroyed && gameObject.InScene && gameObject.activeInHierarchy; } }
 

@@ -215,12 +215,6 @@ namespace UnityEngine
     {
         Vector3[] positions = new Vector3[2];
 
-        public int positionCount
-        {
-            get { return positions.Length; }
-            set { Array.Resize(ref positions, Math.Max(0, value)); }
-        }
-
         public void SetPosition(int index, Vector3 position)
         {
             if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
