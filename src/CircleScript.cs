@@ -91,7 +91,9 @@ public class CircleScript : MonoBehaviour
         }
         else
         {
-            yield return new WaitForSecondsRealtime(3);
+            // Non-master clients poll there; their circle moves through the master's RPCs.
+            StartCoroutine(ShrinkCircleUntilNothingIsLeft());
+            yield break;
         }
 
         //shrinks the circle to a random point, the new points is decided by the master client and synced with other clients
@@ -113,7 +115,8 @@ public class CircleScript : MonoBehaviour
 
         //shrinks the circle again to a point
         circlePoints = circle.localScale.x > 1200 ? Random.insideUnitCircle * 281.8f : Random.insideUnitCircle * (circle.localScale.x / 2 - (circleSize / 2)) + lastPoints;
-        // This second shrink is neither broadcast nor announced on the timer by this method.
+        PhotonDebugger.IncrementNumberOfMessages("circle");
+        view.RPC("StartCircleShrinkToPoints", RpcTarget.OthersBuffered, circlePoints);
         yield return StartCoroutine(ShrinkCircleToPoints(circlePoints));
 
         //Now, we shrink the circle until we can't shrink it anymore

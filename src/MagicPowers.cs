@@ -178,6 +178,7 @@ public class MagicPowers : MonoBehaviour
                 if (!charging)
                 {
                     charging = true;
+                    ChooseSpellPrefab(wand);
                     pAnim.SetTrigger("LeftClick");
                     pAnim.SetBool("Charged", true);
                     StartCoroutine(ChargeCast(wand));
@@ -205,7 +206,7 @@ public class MagicPowers : MonoBehaviour
 
     /// <summary>
     /// Called from an animation event, so the projectile spawns at the matching frame of the cast
-    /// animation. It fires whichever spellPrefab was last chosen in CastSpell.
+    /// animation. It fires the spellPrefab chosen for the wand's type.
     /// </summary>
     public void AnimCast()
     {
@@ -240,7 +241,7 @@ public class MagicPowers : MonoBehaviour
         yield return null;
     }
 
-    void CastSpell(Wand wand)
+    void ChooseSpellPrefab(Wand wand)
     {
         switch (wand.type)
         {
@@ -259,6 +260,11 @@ public class MagicPowers : MonoBehaviour
             default:
                 break;
         }
+    }
+
+    void CastSpell(Wand wand)
+    {
+        ChooseSpellPrefab(wand);
         if (wand.type == WandType.Scatter)
         {
             for (int i = 0; i < 15; i++)

@@ -182,6 +182,7 @@ public class PotionScript : ItemScript {
         }
         else {
             pScript.stackNumber += stackNumber;
+            isActive = false;
 
             if (PhotonNetwork.IsConnected) {
                 if (localPlayer) {

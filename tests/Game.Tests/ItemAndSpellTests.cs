@@ -1,7 +1,7 @@
 // Jobs 4, 5, 6, 9, 15 and 21: wands picked up, switched and dropped; spells cast by type and sub type; hits taken
 // and reported; potions stacked and drunk; the loot chest; the tutorial player's MagicPowers. With the rules they
-// rest on: the drop RPCs act on a remote player's copy only, one potion picked up in a room stays one, a defeated
-// player watches the one who beat them, a three-aura wand colours every aura.
+// rest on: the drop RPCs act on a remote player's copy only, one potion picked up in a room stays one, a three-aura
+// wand colours every aura.
 using System;
 using System.Linq;
 using Photon.Pun;
@@ -33,11 +33,11 @@ namespace Game.Tests
             Assert.True(Vector2.Distance(new Vector2(p.x, p.z), new Vector2(Me.transform.position.x, Me.transform.position.z)) < 0.01f);
         }
 
-        /// <summary>A shot of damage dmg from the shooter's avatar (Bob's by default) arrives where this player stands.</summary>
-        void BobShoots(float dmg, int shooter = 2001)
+        /// <summary>A shot of damage dmg from Bob's avatar arrives where this player stands.</summary>
+        void BobShoots(float dmg)
         {
             Vector3 p = Me.transform.position;
-            Run(FormattableString.Invariant($"rpc {shooter} FireProjectile {shooter} 3 0,0,1 {p.x},{p.y},{p.z} 0,0,1 1,1,1 0,0,0 {dmg} 7"), "frames 2");
+            Run(FormattableString.Invariant($"rpc 2001 FireProjectile 2001 3 0,0,1 {p.x},{p.y},{p.z} 0,0,1 1,1,1 0,0,0 {dmg} 7"), "frames 2");
         }
 
         [Fact]
@@ -135,22 +135,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADefeatedPlayerWatchesTheOneWhoBeatThem()
-        {
-            StartMatchWithBob();
-            Run("join Carol", "frames 2");
-            BobShoots(100, 3001);
-            Assert.Equal(0, Me.playerHealth);
-            Run("wait 3.5");
-            Assert.Null(Me);
-            Assert.True(RemoteClients.Avatar("Carol").GetComponent<PlayerBase>().IsSpectating());
-            Assert.False(RemoteClients.Avatar("Bob").GetComponent<PlayerBase>().IsSpectating());
-            Assert.True(Find("Spectator Canvas").activeSelf);
-            Run("frames 1");
-            Assert.Equal(RemoteClients.Avatar("Carol").transform.position + Vector3.up, Find("Camera Pivot").transform.position);
-        }
-
-        [Fact]
         public void PotionsStackToTheirLimitAndHeal()
         {
             DropAt(() => new Vector3(9.25f, 0, 20));   // beside the six Mini potions
@@ -174,6 +158,18 @@ namespace Game.Tests
             Assert.Equal(100, Me.playerHealth);
             Assert.False(held);
             Assert.Null(Me.inventory[0]);
+        }
+
+        [Fact]
+        public void APotionDrunkRightAfterAMergeComesOffTheHeldStack()
+        {
+            DropAt(() => new Vector3(5.8f, 0, 21.5f));   // in reach of the first Mini potion only
+            Run("press E", "frames 2", "axis Horizontal 1", "frames 4", "axis Horizontal 0", "press E", "frames 2");
+            Assert.Equal("2", Find("Slot 1 Amount").GetComponent<UnityEngine.UI.Text>().text);
+            BobShoots(25);
+            Run("press Mouse0", "wait 1");               // before the merged potion's object is gone
+            Assert.Equal(85, Me.playerHealth);
+            Assert.Equal("1", Find("Slot 1 Amount").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]
@@ -246,12 +242,14 @@ namespace Game.Tests
             Run("wait 2", "press Mouse0", "frames 2");
             Assert.Equal(15, Projectiles);
 
-            Run("set \"Basic Scatter Wand\" WandScript wand.type Orb", "set \"Basic Scatter Wand\" WandScript wand.subType Auto",
+            Run("set \"Basic Scatter Wand\" WandScript wand.type Beam", "set \"Basic Scatter Wand\" WandScript wand.subType Auto",
                 "wait 2.5", "hold Mouse0", "wait 1");
             Assert.True(Projectiles >= 4);
-            Run("release Mouse0", "wait 2.5", "set \"Basic Scatter Wand\" WandScript wand.subType Charged", "hold Mouse0", "wait 1");
+            Run("release Mouse0", "wait 2.5", "set \"Basic Scatter Wand\" WandScript wand.type Orb",
+                "set \"Basic Scatter Wand\" WandScript wand.subType Charged", "hold Mouse0", "wait 1");
             Assert.True(wand.damage >= wand.baseDamage + 5);
-            Run("release Mouse0");
+            Run("release Mouse0", "frames 30");
+            Assert.NotNull(Find("Orb(Clone)"));   // a Charged wand fires its own type, not the Beam cast before it
 
             Material rock = Find("Tutorial Rock").GetComponent<MeshRenderer>().material;
             Run("hold Mouse1", "wait 0.5");

@@ -156,6 +156,8 @@ namespace Game.Tests
             float health = Me.playerHealth;
             Run("set Storm Transform position 3000,-150,3000", "wait 3");
             Assert.Contains(health - Me.playerHealth, new[] { 6f, 8f });
+            Run("wait 40");                    // the second shrink reaches the others too
+            Assert.Equal(2, Count("RPC StartCircleShrinkToPoints"));
         }
 
         [Fact]
