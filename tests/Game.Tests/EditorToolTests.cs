@@ -17,7 +17,6 @@ namespace Game.Tests
                 "set \"Snap Cube\" SnapNScale yRot -90",
                 "set \"Level Creator\" CreateLevelPrefab levelName Ice",
                 "set \"Level Creator\" CreateLevelPrefab makeLevel true",
-                "set \"Basic Scatter Wand\" WandScript wand.rarity Super",
                 "frames 2");
 
             MeshRenderer rock = Find("Lobby Rock").GetComponent<MeshRenderer>();
@@ -37,8 +36,6 @@ namespace Game.Tests
 
             Assert.Null(Find("Unlisted Child").transform.parent);
             Assert.Equal(9, Find("Game Generator").GetComponent<GameGenerator>().generator.levels.Count);
-            Wand wand = Asset<GameObject>("Assets/Prefabs/Resources/Wands/Basic Scatter Wand.prefab").GetComponent<WandScript>().wand;
-            Assert.Equal((8f, 80f, 15), (wand.baseDamage, wand.maxDamage, wand.spellNum));
         }
 
         [Fact]

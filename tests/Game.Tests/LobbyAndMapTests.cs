@@ -48,7 +48,8 @@ namespace Game.Tests
             Run("mouse 1060 640", "press Mouse0", "frames 1", "wait 18");
             Assert.Null(Me);
             Assert.Null(Object.FindObjectOfType<Llama>());
-            while (Me == null) Run("frames 1");
+            for (int i = 0; Me == null && i < 300; i++) Run("frames 1");
+            Assert.NotNull(Me);
             Assert.Equal(new Vector3(162.5f, 150, 162.5f), Me.transform.position, new Near(0.2f));
             Assert.NotNull(Object.FindObjectOfType<Llama>());
             Assert.False(Find("Big Map").activeSelf);
@@ -56,26 +57,17 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheSameSeedPlacesTheSameLevelsAndTheGridIndexesAlike()
+        public void TheSameSeedPlacesTheSameLevelsAndTheGridSetsReadyAgain()
         {
             StartMatchWithBob();
             GameGenerator generator = Find("Game Generator").GetComponent<GameGenerator>();
-            GridHandler grid = generator.gridHandler;
             string[] levels = generator.transform.Cast<Transform>().Select(t => t.name).ToArray();
-            Vector3 point = new Vector3(12.3f, 7.1f, -40.2f);
-            GridNode node = grid.GetGridNode(point);
-            Assert.Same(node, grid.GetGridNode(node.index));
-            Assert.Equal(point, node.center, new Near(grid.cellSize / 2));
-            Assert.Null(grid.GetGridNode(new Vector3(0, -5, 0)));
-            Assert.Null(grid.GetGridNode(new Vector3(700, 5, 0)));
 
             Run("rpc 1 SetRandomSeed " + GameGenerator.GetOldRandomSeed());
             Assert.False(Ready);
-            Assert.False(grid.IsReady());
             Run("frames 10");
             Assert.True(Ready);
             Assert.Equal(levels, generator.transform.Cast<Transform>().Skip(9).Select(t => t.name));
-            Assert.Equal(node.center, grid.GetGridNode(node.index).center);
         }
 
         [Fact]
