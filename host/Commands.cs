@@ -142,9 +142,20 @@ namespace Host
             {
                 List<string> values = c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                     .Where(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.Name != "hideFlags").Select(f => f.Name + " " + Format(f.GetValue(c), 0)).ToList();
+                if (c is Graphic graphic) values.Add("color " + graphic.color);
+                if (c is Animator anim)
+                    values.Add("parameters {" + string.Join(", ", new[] { "floats", "ints", "bools" }.Select(n => (IDictionary)Private(anim, n))
+                        .SelectMany(d => d.Keys.Cast<object>().Select(k => k + " " + Format(d[k], 0)))) + "}");
+                if (c is Terrain terrain && terrain.terrainData != null)
+                {
+                    TerrainData d = terrain.terrainData;
+                    float[] heights = d.GetHeights(0, 0, d.heightmapWidth, d.heightmapHeight).Cast<float>().ToArray();
+                    values.Add("heightmap " + d.heightmapWidth + " x " + d.heightmapHeight + ", heights " + heights.Min().ToString(Inv) + " to " + heights.Max().ToString(Inv)
+                        + ", textures " + Format(d.splatPrototypes.Select(s => s.texture), 0));
+                }
                 if (c is Renderer r)
                 {
-                    values.Add("materials " + Format(r.sharedMaterials, 0));
+                    values.Add("materials [" + string.Join(", ", r.sharedMaterials.Select(Properties)) + "]");
                     for (int i = 0; i < r.sharedMaterials.Length; i++)
                     {
                         MaterialPropertyBlock block = new MaterialPropertyBlock();
@@ -154,6 +165,21 @@ namespace Host
                 }
                 Engine.Output("  " + c.GetType().Name + ": " + string.Join(", ", values));
             }
+        }
+
+        /// <summary>A material as its inspector shows it: its name, then each property set on it.</summary>
+        static string Properties(Material m)
+        {
+            if (!m) return "None";
+            object store = Private(m, "props");
+            IList names = (IList)Private(store, "names"), values = (IList)Private(store, "values");
+            return m.name + " {" + string.Join(", ", Enumerable.Range(0, names.Count).Select(i => names[i] + " " + Format(values[i], 0))) + "}";
+        }
+
+        /// <summary>State a stand-in keeps to itself that Unity's inspector shows (animator parameters, material properties).</summary>
+        static object Private(object holder, string field)
+        {
+            return holder.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(holder);
         }
 
         static string Format(object v, int depth)
