@@ -39,8 +39,8 @@ namespace Host
             Material colorChangerMat = new Material(Shader.Find("Custom/BattleRoyaleDefault"));
             AssetDatabase.Add("Assets/Materials/ColorChangerMat.mat", colorChangerMat);
             AssetDatabase.Add("Assets/Photon/PhotonServerSettings.asset", PhotonNetwork.PhotonServerSettings);
-            HealthMat = Mat(new Color(0.9f, 0.1f, 0.1f));
-            ShieldMat = Mat(new Color(0.1f, 0.4f, 0.9f));
+            AssetDatabase.Add("Assets/Materials/Health Potion Mat.mat", HealthMat = Mat(new Color(0.9f, 0.1f, 0.1f)));
+            AssetDatabase.Add("Assets/Materials/Shield Potion Mat.mat", ShieldMat = Mat(new Color(0.1f, 0.4f, 0.9f)));
             foreach (string t in new[] { "Grass", "Rock", "Sand" })
                 AssetDatabase.Add("Assets/Textures/Terrain Textures/" + t + ".png", new Texture2D(64, 64));
             foreach (string t in new[] { "Skin Light", "Skin Medium", "Skin Dark" })
