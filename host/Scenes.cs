@@ -7,6 +7,7 @@ using Photon.Pun;
 using TMPro;
 using UnityEditor;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Host.Assets;
 
@@ -338,6 +339,9 @@ namespace Host
                 int emote = i + 1;
                 Button b = Button("Emote " + dances[i], ring.transform, new Vector2(150 * (i - 1.5f), 0), () => wheel.ActivateEmote(emote));
                 wheel.emoteTexts.Add(b.transform.GetChild(0).gameObject);
+                PointerEvents hover = b.gameObject.AddComponent<PointerEvents>();
+                hover.onEnter.AddListener(() => wheel.DisplayName(b.transform));
+                hover.onExit.AddListener(() => wheel.HideName(b.transform));
             }
             ring.SetActive(false);
         }
@@ -360,5 +364,15 @@ namespace Host
             hover.Selectable = send;
             Ui("Chat Editor Note", panel.transform, Vector2.zero).AddComponent<OnStartDelete>();
         }
+    }
+
+    /// <summary>Public calls wired to pointer enter and exit, as a scene's event trigger holds them.</summary>
+    public class PointerEvents : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public UnityEngine.Events.UnityEvent onEnter = new UnityEngine.Events.UnityEvent(), onExit = new UnityEngine.Events.UnityEvent();
+
+        public void OnPointerEnter(PointerEventData eventData) { onEnter.Invoke(); }
+
+        public void OnPointerExit(PointerEventData eventData) { onExit.Invoke(); }
     }
 }
