@@ -184,15 +184,20 @@ namespace Host
             return g;
         }
 
-        /// <summary>A built block (BlockHealth root, a model child, its collider tagged Building below) and its gizmo.</summary>
+        /// <summary>A built block (BlockHealth root, a model child, its collider tagged Building below) and its gizmo, built alike.</summary>
         static (GameObject, GameObject) Block(string name, Vector3 offset, Vector3 size)
         {
-            GameObject block = new GameObject(name + " Block");
+            GameObject Shape(string kind, Color color, bool solid)
+            {
+                GameObject root = new GameObject(name + " " + kind);
+                GameObject model = Obj("Model", root.transform, offset);
+                if (name == "Ramp") model.transform.localEulerAngles = new Vector3(-45, 0, 0);
+                GameObject cube = Cube(solid ? "Collider" : "Shape", model.transform, Vector3.zero, size, color, solid);
+                if (solid) cube.tag = "Building";
+                return root;
+            }
+            GameObject block = Shape("Block", Color.white, true), gizmo = Shape("Gizmo", new Color(0, 1, 1, 0.3f), false);
             block.AddComponent<BlockHealth>();
-            GameObject model = Obj("Model", block.transform, offset);
-            if (name == "Ramp") model.transform.localEulerAngles = new Vector3(-45, 0, 0);
-            Cube("Collider", model.transform, Vector3.zero, size, Color.white, true).tag = "Building";
-            GameObject gizmo = Cube(name + " Gizmo", null, offset, size, new Color(0, 1, 1, 0.3f), false);
             AssetDatabase.Add("Assets/Prefabs/Building/" + name + " Block.prefab", block);
             AssetDatabase.Add("Assets/Prefabs/Building/" + name + " Gizmo.prefab", gizmo);
             return (block, gizmo);
