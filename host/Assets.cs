@@ -250,7 +250,13 @@ namespace Host
                 mp.magicSpawn = magicSpawn.transform;
                 mp.rightHand = rightHand.transform;
                 mp.leftHand = leftHand.transform;
-                mp.activeWand = Wands[0];
+                // A wand of its own in the right hand, held as a picked-up one is: out of physics.
+                WandScript held = UnityEngine.Object.Instantiate(Wands[0], rightHand.transform).GetComponent<WandScript>();
+                held.name = Wands[0].name;
+                held.pickedUp = true;
+                held.GetComponent<Rigidbody>().isKinematic = true;
+                foreach (Collider c in held.GetComponents<Collider>()) c.enabled = false;
+                mp.activeWand = held.gameObject;
             }
             Obj("Player Camera Pivot", g.transform, new Vector3(0, 1, 0));
             return g;

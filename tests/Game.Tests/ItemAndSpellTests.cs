@@ -242,8 +242,9 @@ namespace Game.Tests
         public void MagicPowersCastByTheWandAndDrainWhileHeld()
         {
             Start("Tutorial Island");
-            Wand wand = ((GameObject)Host.Commands.FindObject("Basic Scatter Wand")).GetComponent<WandScript>().wand;
-            Run("wait 2", "press Mouse0", "frames 2");
+            Run("wait 2");
+            Wand wand = ((GameObject)Host.Commands.FindObject("Basic Scatter Wand")).GetComponent<WandScript>().wand;   // the test player's own
+            Run("press Mouse0", "frames 2");
             Assert.Equal(15, Projectiles);
 
             Run("set \"Basic Scatter Wand\" WandScript wand.type Orb", "set \"Basic Scatter Wand\" WandScript wand.subType Auto",
