@@ -39,8 +39,8 @@ namespace Host
             Material colorChangerMat = new Material(Shader.Find("Custom/BattleRoyaleDefault"));
             AssetDatabase.Add("Assets/Materials/ColorChangerMat.mat", colorChangerMat);
             AssetDatabase.Add("Assets/Photon/PhotonServerSettings.asset", PhotonNetwork.PhotonServerSettings);
-            HealthMat = Mat(new Color(0.9f, 0.1f, 0.1f));
-            ShieldMat = Mat(new Color(0.1f, 0.4f, 0.9f));
+            AssetDatabase.Add("Assets/Materials/Health Potion Mat.mat", HealthMat = Mat(new Color(0.9f, 0.1f, 0.1f)));
+            AssetDatabase.Add("Assets/Materials/Shield Potion Mat.mat", ShieldMat = Mat(new Color(0.1f, 0.4f, 0.9f)));
             foreach (string t in new[] { "Grass", "Rock", "Sand" })
                 AssetDatabase.Add("Assets/Textures/Terrain Textures/" + t + ".png", new Texture2D(64, 64));
             foreach (string t in new[] { "Skin Light", "Skin Medium", "Skin Dark" })
@@ -184,15 +184,20 @@ namespace Host
             return g;
         }
 
-        /// <summary>A built block (BlockHealth root, a model child, its collider tagged Building below) and its gizmo.</summary>
+        /// <summary>A built block (BlockHealth root, a model child, its collider tagged Building below) and its gizmo, built alike.</summary>
         static (GameObject, GameObject) Block(string name, Vector3 offset, Vector3 size)
         {
-            GameObject block = new GameObject(name + " Block");
+            GameObject Shape(string kind, Color color, bool solid)
+            {
+                GameObject root = new GameObject(name + " " + kind);
+                GameObject model = Obj("Model", root.transform, offset);
+                if (name == "Ramp") model.transform.localEulerAngles = new Vector3(-45, 0, 0);
+                GameObject cube = Cube(solid ? "Collider" : "Shape", model.transform, Vector3.zero, size, color, solid);
+                if (solid) cube.tag = "Building";
+                return root;
+            }
+            GameObject block = Shape("Block", Color.white, true), gizmo = Shape("Gizmo", new Color(0, 1, 1, 0.3f), false);
             block.AddComponent<BlockHealth>();
-            GameObject model = Obj("Model", block.transform, offset);
-            if (name == "Ramp") model.transform.localEulerAngles = new Vector3(-45, 0, 0);
-            Cube("Collider", model.transform, Vector3.zero, size, Color.white, true).tag = "Building";
-            GameObject gizmo = Cube(name + " Gizmo", null, offset, size, new Color(0, 1, 1, 0.3f), false);
             AssetDatabase.Add("Assets/Prefabs/Building/" + name + " Block.prefab", block);
             AssetDatabase.Add("Assets/Prefabs/Building/" + name + " Gizmo.prefab", gizmo);
             return (block, gizmo);
@@ -245,7 +250,13 @@ namespace Host
                 mp.magicSpawn = magicSpawn.transform;
                 mp.rightHand = rightHand.transform;
                 mp.leftHand = leftHand.transform;
-                mp.activeWand = Wands[0];
+                // A wand of its own in the right hand, held as a picked-up one is: out of physics.
+                WandScript held = UnityEngine.Object.Instantiate(Wands[0], rightHand.transform).GetComponent<WandScript>();
+                held.name = Wands[0].name;
+                held.pickedUp = true;
+                held.GetComponent<Rigidbody>().isKinematic = true;
+                foreach (Collider c in held.GetComponents<Collider>()) c.enabled = false;
+                mp.activeWand = held.gameObject;
             }
             Obj("Player Camera Pivot", g.transform, new Vector3(0, 1, 0));
             return g;
