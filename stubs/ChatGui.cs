@@ -6,13 +6,11 @@ using UnityEngine.UI;
 public class ChatGui : MonoBehaviour
 {
     public Text CurrentChannelText;
-    public string selectedChannelName = "";
 
-    /// <summary>Selects that channel and shows it.</summary>
+    /// <summary>Shows that channel.</summary>
     public void ShowChannel(string channelName)
     {
         if (string.IsNullOrEmpty(channelName)) return;
-        selectedChannelName = channelName;
         if (CurrentChannelText) CurrentChannelText.text = channelName;
     }
 }

@@ -17,7 +17,8 @@ namespace Photon.Pun
 {
     public static class PhotonNetwork
     {
-        const short NoRandomMatchFound = 32760;
+        /// <summary>The code OnJoinRandomFailed gets here: there is no room to join.</summary>
+        const short NoRoomToJoin = 1;
 
         static readonly List<Action> pending = new List<Action>();
         static int localViewCount;
@@ -71,25 +72,26 @@ namespace Photon.Pun
             if (!ReadyToJoin("JoinRandomRoom")) return false;
             pending.Add(() =>
             {
-                if (IsConnected && !InRoom) Callbacks(c => c.OnJoinRandomFailed(NoRandomMatchFound, "No match found"));
+                if (IsConnected && !InRoom) Callbacks(c => c.OnJoinRandomFailed(NoRoomToJoin, "no open room"));
             });
             return true;
         }
 
-        public static bool CreateRoom(string roomName, RoomOptions roomOptions = null)
+        public static bool CreateRoom(string roomName)
         {
             if (!ReadyToJoin("CreateRoom")) return false;
             pending.Add(() =>
             {
                 if (!IsConnected || InRoom) return;
-                CurrentRoom = new Room(string.IsNullOrEmpty(roomName) ? "Room" : roomName, roomOptions == null ? 0 : roomOptions.MaxPlayers);
+                CurrentRoom = new Room(string.IsNullOrEmpty(roomName) ? "Room" : roomName);
                 CurrentRoom.Players[LocalPlayer.ActorNumber] = LocalPlayer;
                 Callbacks(c => c.OnJoinedRoom());
             });
             return true;
         }
 
-        public static bool LeaveRoom(bool becomeInactive = true)
+        /// <summary>mayReturn is not kept: the room forgets this client either way.</summary>
+        public static bool LeaveRoom(bool mayReturn)
         {
             if (!InRoom) return false;
             pending.Add(() => { if (InRoom) LeaveNow(); });
@@ -128,7 +130,7 @@ namespace Photon.Pun
 
         // ---- networked objects ----
         /// <summary>Copies Engine.ResourcePrefabs[prefabName], owned by this client, its views numbered actor*1000+n.</summary>
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0)
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation)
         {
             if (!InRoom)
             {

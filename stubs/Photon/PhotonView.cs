@@ -12,7 +12,7 @@ using UnityEngine;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
+    public enum RpcTarget { All, Others, AllBuffered, OthersBuffered, AllBufferedViaServer }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPC : Attribute { }
@@ -69,10 +69,7 @@ namespace Photon.Pun
             return Engine.SceneComponents<PhotonView>().FirstOrDefault(v => v && v.ViewID == viewID);
         }
 
-        /// <summary>
-        /// Records and prints the RPC; the All... targets (and MasterClient, since this client is the master) run it
-        /// here too. Outside a room it goes nowhere.
-        /// </summary>
+        /// <summary>Records and prints the RPC; the All... targets run it here too. Outside a room it goes nowhere.</summary>
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {
             if (parameters == null) parameters = new object[] { null };
@@ -84,8 +81,7 @@ namespace Photon.Pun
             SentRpc sent = new SentRpc(ViewID, methodName, target, parameters);
             PhotonNetwork.SentRpcs.Add(sent);
             Engine.Output(sent.ToString());
-            bool runsHere = target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.AllViaServer
-                || target == RpcTarget.AllBufferedViaServer || (target == RpcTarget.MasterClient && PhotonNetwork.IsMasterClient);
+            bool runsHere = target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.AllBufferedViaServer;
             if (runsHere) Execute(methodName, parameters);
         }
 

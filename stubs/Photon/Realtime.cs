@@ -1,5 +1,4 @@
-// Stand-in for Photon Realtime's room model and ExitGames' Hashtable: Player, Room, RoomOptions,
-// AppSettings, Hashtable, and the Photon.Pun.UtilityScripts namespace the scripts import.
+// Stand-in for Photon Realtime's room model and ExitGames' Hashtable: Player, Room, AppSettings, Hashtable.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -62,15 +61,12 @@ namespace Photon.Realtime
         internal int nextActorNumber = 2;
 
         public string Name { get; private set; }
-        public int MaxPlayers { get; set; }
         public Dictionary<int, Player> Players { get; private set; }
-        public int PlayerCount { get { return Players.Count; } }
         public Hashtable CustomProperties { get; set; }
 
-        internal Room(string name, int maxPlayers)
+        internal Room(string name)
         {
             Name = name;
-            MaxPlayers = maxPlayers;
             Players = new Dictionary<int, Player>();
             CustomProperties = new Hashtable();
         }
@@ -90,21 +86,9 @@ namespace Photon.Realtime
         }
     }
 
-    public class RoomOptions
-    {
-        public int MaxPlayers;   // 0: no limit
-    }
-
-
     [Serializable]
     public class AppSettings
     {
         public string AppIdChat = "";
     }
-}
-
-namespace Photon.Pun.UtilityScripts
-{
-    /// <summary>Nothing the scripts use lives here; this only makes `using Photon.Pun.UtilityScripts;` resolve.</summary>
-    public static class UtilityScriptsNamespace { }
 }

@@ -27,7 +27,6 @@ namespace Photon.Pun
             Room room = PhotonNetwork.CurrentRoom;
             if (room == null) { Debug.LogWarning("join " + nickName + ": this client is not in a room"); return null; }
             if (Find(nickName) != null) { Debug.LogWarning("join " + nickName + ": already in the room"); return Find(nickName); }
-            if (room.MaxPlayers > 0 && room.PlayerCount >= room.MaxPlayers) { Debug.LogWarning("join " + nickName + ": the room is full"); return null; }
             Player player = new Player(room.nextActorNumber++, nickName);
             player.CustomProperties["READY"] = true;
             player.CustomProperties["remaining"] = true;
