@@ -104,11 +104,11 @@ namespace UnityEngine
 {
     public class TerrainData : Object
     {
-        float[,] heights = new float[33, 33];
+        float[,] heights = new float[0, 0];
         SplatPrototype[] splats = new SplatPrototype[0];
 
-        public Vector3 size = new Vector3(1000, 600, 1000);
-        public int baseMapResolution = 1024;
+        public Vector3 size;
+        public int baseMapResolution;
         public int detailResolution { get; private set; }
         public int detailResolutionPerPatch { get; private set; }
 
@@ -160,10 +160,10 @@ namespace UnityEngine
     {
         public TerrainData terrainData;
 
-        public static GameObject CreateTerrainGameObject(TerrainData assignTerrain)
+        public static GameObject CreateTerrainGameObject(TerrainData data)
         {
             GameObject go = new GameObject("Terrain");
-            go.AddComponent<Terrain>().terrainData = assignTerrain;
+            go.AddComponent<Terrain>().terrainData = data;
             return go;
         }
     }

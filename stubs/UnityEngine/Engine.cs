@@ -239,7 +239,7 @@ namespace UnityEngine
             Coroutine co = new Coroutine { owner = owner };
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + owner.name + ": the object is not active, so the routine does not run");
                 co.done = true;
                 return co;
             }
@@ -249,13 +249,11 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
+        static void StopOwnCoroutines(Behaviour b)
         {
             foreach (Coroutine co in coroutines)
-                if (co.owner == owner && (routine == null || co.stack.Contains(routine))) co.done = true;
+                if (co.owner == b) co.done = true;
         }
-
-        static void StopOwnCoroutines(Behaviour b) { if (b is MonoBehaviour m) StopCoroutines(m, null); }
 
         static void Advance(Coroutine co)
         {
@@ -505,7 +503,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get { return Engine.DeltaTime; } }
         public static float time { get { return Engine.Time; } }
         public static float unscaledTime { get { return Engine.Time; } }
-        public static float timeScale = 1f;
     }
 
     public static class Debug
@@ -515,7 +512,7 @@ namespace UnityEngine
         public static void LogError(object message) { Engine.Output("Error: " + message); }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
 
     public static class Cursor
     {
@@ -551,14 +548,13 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public int buildIndex;
     }
 
     public static class SceneManager
     {
         public static Scene GetActiveScene()
         {
-            return new Scene { name = Engine.ActiveScene, buildIndex = Array.IndexOf(Engine.ScenesInBuild, Engine.ActiveScene) };
+            return new Scene { name = Engine.ActiveScene };
         }
 
         public static void LoadScene(string sceneName) { Engine.LoadScene(sceneName); }

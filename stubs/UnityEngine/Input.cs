@@ -4,14 +4,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    // The host parses keys by name.
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt,
-        Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
+        None, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        Space, Return, Escape, Tab, Backspace, UpArrow, DownArrow, LeftArrow, RightArrow,
+        LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, Mouse0, Mouse1, Mouse2
     }
 
     public static class Input
@@ -45,7 +44,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return current.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return current.Contains(key) && !previous.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return !current.Contains(key) && previous.Contains(key); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
+        public static bool GetMouseButtonDown(int button) { return GetKeyDown(Enum.Parse<KeyCode>("Mouse" + button)); }
 
         public static bool anyKeyDown { get { foreach (KeyCode k in current) if (!previous.Contains(k)) return true; return false; } }
 
@@ -55,9 +54,8 @@ namespace UnityEngine
             {
                 case "Fire1": return new[] { KeyCode.Mouse0, KeyCode.LeftControl };
                 case "Fire2": return new[] { KeyCode.Mouse1, KeyCode.LeftAlt };
-                case "Fire3": return new[] { KeyCode.Mouse2, KeyCode.LeftShift };
                 case "Jump": return new[] { KeyCode.Space };
-                default: throw new ArgumentException("Input Button " + buttonName + " is not setup.");
+                default: throw new ArgumentException("No button named " + buttonName);
             }
         }
 

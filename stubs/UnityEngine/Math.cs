@@ -1,7 +1,6 @@
 // Stand-in for Unity's maths types: Vector2/3/4, Quaternion, Mathf, Color, Rect, Bounds, Ray, Random.
 using System;
 using System.Globalization;
-using System.Linq;
 
 namespace UnityEngine;
 
@@ -17,20 +16,12 @@ public struct Vector2
     public Vector2(float x, float y) { this.x = x; this.y = y; }
 
     public static Vector2 zero => new(0, 0);
-    public static Vector2 one => new(1, 1);
-    public static Vector2 up => new(0, 1);
-    public static Vector2 down => new(0, -1);
-    public static Vector2 left => new(-1, 0);
-    public static Vector2 right => new(1, 0);
 
     public float sqrMagnitude => x * x + y * y;
     public float magnitude => (float)Math.Sqrt(x * x + y * y);
     public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public void Normalize() { this = normalized; }
 
-    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
     public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 
     public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
     public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
@@ -39,7 +30,7 @@ public struct Vector2
     public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
     public static Vector2 operator *(float d, Vector2 a) => new(a.x * d, a.y * d);
     public static Vector2 operator /(Vector2 a, float d) => new(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 1e-8f;
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
     public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
@@ -59,21 +50,14 @@ public struct Vector3
     public static Vector3 one => new(1, 1, 1);
     public static Vector3 up => new(0, 1, 0);
     public static Vector3 down => new(0, -1, 0);
-    public static Vector3 left => new(-1, 0, 0);
     public static Vector3 right => new(1, 0, 0);
     public static Vector3 forward => new(0, 0, 1);
-    public static Vector3 back => new(0, 0, -1);
 
-    public float this[int i]
-    {
-        get => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException();
-        set { if (i == 0) x = value; else if (i == 1) y = value; else if (i == 2) z = value; else throw new IndexOutOfRangeException(); }
-    }
+    public float this[int i] => i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException();
 
     public float sqrMagnitude => x * x + y * y + z * z;
     public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
     public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-    public void Normalize() { this = normalized; }
 
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) => new(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -82,12 +66,6 @@ public struct Vector3
     public static Vector3 Scale(Vector3 a, Vector3 b) => new(a.x * b.x, a.y * b.y, a.z * b.z);
     public static Vector3 Min(Vector3 a, Vector3 b) => new(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
     public static Vector3 Max(Vector3 a, Vector3 b) => new(Math.Max(a.x, b.x), Math.Max(a.y, b.y), Math.Max(a.z, b.z));
-    // Unsigned angle in degrees.
-    public static float Angle(Vector3 a, Vector3 b)
-    {
-        float d = (float)Math.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
-        return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
-    }
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -95,7 +73,7 @@ public struct Vector3
     public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator *(float d, Vector3 a) => new(a.x * d, a.y * d, a.z * d);
     public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-8f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
     public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
@@ -108,12 +86,7 @@ public struct Vector4
     public float x, y, z, w;
     public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-    public static Vector4 zero => new(0, 0, 0, 0);
-    public static Vector4 one => new(1, 1, 1, 1);
-
     public float sqrMagnitude => x * x + y * y + z * z + w * w;
-    public float magnitude => (float)Math.Sqrt(sqrMagnitude);
-    public static Vector4 Lerp(Vector4 a, Vector4 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
 
     public static Vector4 operator +(Vector4 a, Vector4 b) => new(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
     public static Vector4 operator -(Vector4 a, Vector4 b) => new(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
@@ -121,7 +94,7 @@ public struct Vector4
     public static Vector4 operator *(Vector4 a, float d) => new(a.x * d, a.y * d, a.z * d, a.w * d);
     public static Vector4 operator *(float d, Vector4 a) => a * d;
     public static Vector4 operator /(Vector4 a, float d) => new(a.x / d, a.y / d, a.z / d, a.w / d);
-    public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-10f;
+    public static bool operator ==(Vector4 a, Vector4 b) => (a - b).sqrMagnitude < 1e-8f;
     public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
     public static implicit operator Vector4(Vector3 v) => new(v.x, v.y, v.z, 0);
     public static implicit operator Vector3(Vector4 v) => new(v.x, v.y, v.z);
@@ -145,8 +118,6 @@ public struct Quaternion
         float m = (float)Math.Sqrt(Dot(q, q));
         return m < 1e-6f ? identity : new(q.x / m, q.y / m, q.z / m, q.w / m);
     }
-    public Quaternion normalized => Normalize(this);
-    public void Normalize() { this = Normalize(this); }
 
     public static Quaternion AngleAxis(float angle, Vector3 axis)
     {
@@ -172,8 +143,8 @@ public struct Quaternion
             double m00 = 1 - 2 * (qy * qy + qz * qz), m02 = 2 * (qx * qz + qw * qy);
             double m10 = 2 * (qx * qy + qw * qz), m11 = 1 - 2 * (qx * qx + qz * qz), m12 = 2 * (qy * qz - qw * qx);
             double m20 = 2 * (qx * qz - qw * qy), m22 = 1 - 2 * (qx * qx + qy * qy);
-            // Looking straight up or down (pole), all the turn goes into y.
-            bool pole = Math.Abs(m12) >= 0.999999;
+            // Within a quarter degree of straight up or down (pole), all the turn goes into y.
+            bool pole = Math.Abs(m12) > 0.99999;
             return new(Deg360(pole ? -Math.Sign(m12) * Math.PI / 2 : Math.Asin(-m12)),
                 Deg360(pole ? Math.Atan2(-m20, m00) : Math.Atan2(m02, m22)), Deg360(pole ? 0 : Math.Atan2(m10, m11)));
         }
@@ -199,9 +170,6 @@ public struct Quaternion
         return v + q.w * t + Vector3.Cross(u, t);
     }
 
-    public static bool operator ==(Quaternion a, Quaternion b) => Math.Abs(Dot(a, b)) > 0.999999f;
-    public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
     public static Quaternion Inverse(Quaternion q)
     {
         float n = Dot(q, q);
@@ -213,48 +181,22 @@ public struct Quaternion
         Vector3 a = from.normalized, b = to.normalized;
         if (a.sqrMagnitude == 0 || b.sqrMagnitude == 0) return identity;
         float d = Vector3.Dot(a, b);
-        if (d > 0.999999f) return identity;
-        if (d < -0.999999f)
+        Vector3 c = Vector3.Cross(a, b);
+        // Along the same line: no turn, or half a turn about any axis across it.
+        if (c.sqrMagnitude < 1e-8f)
         {
+            if (d > 0) return identity;
             Vector3 axis = Vector3.Cross(a, Vector3.right);
             return AngleAxis(180, axis.sqrMagnitude > 1e-6f ? axis : Vector3.Cross(a, Vector3.up));
         }
-        Vector3 c = Vector3.Cross(a, b);
         return Normalize(new Quaternion(c.x, c.y, c.z, 1 + d));
     }
-
-    // Rotation whose forward (z) is along forward and whose up is as close to up as possible.
-    public static Quaternion LookRotation(Vector3 forward, Vector3 up)
-    {
-        Vector3 f = forward.normalized;
-        if (f.sqrMagnitude == 0) return identity;
-        Vector3 r = Vector3.Cross(up, f);
-        if (r.sqrMagnitude < 1e-10f) r = Vector3.Cross(Math.Abs(f.y) < 0.9f ? Vector3.up : Vector3.forward, f);
-        Vector3 u = Vector3.Cross(f, r.normalized);
-        // Turn forward onto f, then about f until the turned up meets u.
-        Quaternion q = FromToRotation(Vector3.forward, f);
-        Vector3 u1 = q * Vector3.up;
-        float ang = (float)Math.Atan2(Vector3.Dot(Vector3.Cross(u1, u), f), Vector3.Dot(u1, u)) * Mathf.Rad2Deg;
-        return Normalize(AngleAxis(ang, f) * q);
-    }
-    public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 
     // Angle in degrees between two rotations.
     public static float Angle(Quaternion a, Quaternion b)
     {
         float d = Math.Min(Math.Abs(Dot(Normalize(a), Normalize(b))), 1f);
-        return d > 0.999999f ? 0f : (float)(2 * Math.Acos(d) * Mathf.Rad2Deg);
-    }
-
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Mix(a, b, t, false);
-    static Quaternion Mix(Quaternion a, Quaternion b, float t, bool arc)
-    {
-        t = Mathf.Clamp01(t); a = Normalize(a); b = Normalize(b);
-        double d = Dot(a, b), sg = d < 0 ? -1 : 1, wa = 1 - t, wb = t;
-        d = Math.Abs(d);
-        if (arc && d < 0.9995) { double th = Math.Acos(d); wa = Math.Sin((1 - t) * th); wb = Math.Sin(t * th); }
-        wb *= sg;
-        return Normalize(new Quaternion((float)(a.x * wa + b.x * wb), (float)(a.y * wa + b.y * wb), (float)(a.z * wa + b.z * wb), (float)(a.w * wa + b.w * wb)));
+        return (float)(2 * Math.Acos(d) * Mathf.Rad2Deg);
     }
 
     public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
@@ -266,19 +208,13 @@ public static class Mathf
 {
     public const float PI = (float)Math.PI;
     public const float Infinity = float.PositiveInfinity;
-    public const float NegativeInfinity = float.NegativeInfinity;
-    public const float Epsilon = float.Epsilon;
     public const float Deg2Rad = (float)(Math.PI / 180.0);
     public const float Rad2Deg = (float)(180.0 / Math.PI);
 
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static float Min(params float[] v) => v.Length == 0 ? 0 : v.Min();
-    public static int Min(params int[] v) => v.Length == 0 ? 0 : v.Min();
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Max(params float[] v) => v.Length == 0 ? 0 : v.Max();
-    public static int Max(params int[] v) => v.Length == 0 ? 0 : v.Max();
 
     public static float Abs(float f) => Math.Abs(f);
     public static int Abs(int i) => Math.Abs(i);
@@ -289,10 +225,7 @@ public static class Mathf
 
     public static float Pow(float f, float p) => (float)Math.Pow(f, p);
     public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Sin(float f) => (float)Math.Sin(f);
-    public static float Cos(float f) => (float)Math.Cos(f);
     public static float Tan(float f) => (float)Math.Tan(f);
-    public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
 
     // Halves round to the even number, like System.Math.Round.
     public static float Round(float f) => (float)Math.Round(f);
@@ -317,8 +250,7 @@ public struct Color
     public static Color green => new(0, 1, 0, 1);
     public static Color blue => new(0, 0, 1, 1);
     public static Color gray => new(0.5f, 0.5f, 0.5f, 1);
-    public static Color clear => new(0, 0, 0, 0);
-    public static Color yellow => new(1, 0.92f, 0.016f, 1);
+    public static Color yellow => new(1, 1, 0, 1);
     public static Color cyan => new(0, 1, 1, 1);
     public static Color magenta => new(1, 0, 1, 1);
 
@@ -333,8 +265,6 @@ public struct Color
     public static implicit operator Vector4(Color c) => new(c.r, c.g, c.b, c.a);
     public static implicit operator Color(Vector4 v) => new(v.x, v.y, v.z, v.w);
 
-    public static Color Lerp(Color x, Color y, float t) => Vector4.Lerp(x, y, t);
-
     // h, s, v in 0..1 (h wraps around); alpha 1. Without hdr the result is clamped to 0..1.
     public static Color HSVToRGB(float h, float s, float v, bool hdr)
     {
@@ -346,8 +276,6 @@ public struct Color
         };
         return new(ch(5), ch(3), ch(1));
     }
-    public static Color HSVToRGB(float h, float s, float v) => HSVToRGB(h, s, v, true);
-
 
     public override bool Equals(object o) => o is Color c && r.Equals(c.r) && g.Equals(c.g) && b.Equals(c.b) && a.Equals(c.a);
     public override int GetHashCode() => HashCode.Combine(r, g, b, a);
@@ -358,26 +286,21 @@ public struct Rect
 {
     public float x, y, width, height;
     public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-    public Rect(Vector2 position, Vector2 size) : this(position.x, position.y, size.x, size.y) { }
 
     public float xMin => Math.Min(x, x + width);
     public float xMax => Math.Max(x, x + width);
     public float yMin => Math.Min(y, y + height);
     public float yMax => Math.Max(y, y + height);
-    public Vector2 position { get => new(x, y); set { x = value.x; y = value.y; } }
-    public Vector2 size { get => new(width, height); set { width = value.x; height = value.y; } }
-    public Vector2 center => new(x + width / 2, y + height / 2);
 
     public bool Contains(Vector2 p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax;
-    public bool Contains(Vector3 p) => Contains(new Vector2(p.x, p.y));
 }
 
 public struct Ray
 {
     Vector3 o, d;
     public Ray(Vector3 origin, Vector3 direction) { o = origin; d = direction.normalized; }
-    public Vector3 origin { get => o; set => o = value; }
-    public Vector3 direction { get => d; set => d = value.normalized; }
+    public Vector3 origin => o;
+    public Vector3 direction => d;
     public Vector3 GetPoint(float distance) => o + d * distance;
     public override string ToString() => "Origin: " + o + ", Dir: " + d;
 }
@@ -394,33 +317,6 @@ public struct Bounds
 
     public void SetMinMax(Vector3 mn, Vector3 mx) { extents = (mx - mn) * 0.5f; center = mn + extents; }
     public void Encapsulate(Vector3 p) { SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p)); }
-    public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
-    public bool Contains(Vector3 p)
-    {
-        Vector3 a = min, b = max;
-        return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
-    }
-
-    // Distance along the ray to where it enters the box; 0 when the origin is inside.
-    public bool IntersectRay(Ray ray, out float distance)
-    {
-        distance = 0;
-        Vector3 o = ray.origin, d = ray.direction, a = min, b = max;
-        double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
-        for (int i = 0; i < 3; i++)
-        {
-            if (d[i] == 0) { if (o[i] < a[i] || o[i] > b[i]) return false; continue; }
-            double t1 = (a[i] - o[i]) / (double)d[i], t2 = (b[i] - o[i]) / (double)d[i];
-            tmin = Math.Max(tmin, Math.Min(t1, t2));
-            tmax = Math.Min(tmax, Math.Max(t1, t2));
-            if (tmin > tmax) return false;
-        }
-        if (tmax < 0) return false;
-        distance = (float)Math.Max(tmin, 0);
-        return true;
-    }
-    public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
 
     public override string ToString() => "Center: " + center + ", Extents: " + extents;
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: box, sphere, capsule and mesh colliders as world-space shapes, raycasts,
+// Stand-in for Unity's physics: box, sphere and mesh colliders as world-space shapes, raycasts,
 // trigger messages, CharacterController.Move and a plain Rigidbody (velocity, gravity, forces).
 using System;
 using System.Collections.Generic;
@@ -6,7 +6,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
     [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public struct RaycastHit
@@ -41,7 +40,24 @@ namespace UnityEngine
             return p.x > b.min.x && p.x < b.max.x && p.y > b.min.y && p.y < b.max.y && p.z > b.min.z && p.z < b.max.z;
         }
 
-        internal virtual bool Intersect(Ray ray, out float distance) { return FrameBounds.IntersectRay(ray, out distance); }
+        /// <summary>Distance along the ray to where it enters the box; 0 when the origin is inside.</summary>
+        internal virtual bool Intersect(Ray ray, out float distance)
+        {
+            distance = 0;
+            Vector3 o = ray.origin, d = ray.direction, a = FrameBounds.min, b = FrameBounds.max;
+            double tmin = double.NegativeInfinity, tmax = double.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                if (d[i] == 0) { if (o[i] < a[i] || o[i] > b[i]) return false; continue; }
+                double t1 = (a[i] - o[i]) / (double)d[i], t2 = (b[i] - o[i]) / (double)d[i];
+                tmin = Math.Max(tmin, Math.Min(t1, t2));
+                tmax = Math.Min(tmax, Math.Max(t1, t2));
+                if (tmin > tmax) return false;
+            }
+            if (tmax < 0) return false;
+            distance = (float)Math.Max(tmin, 0);
+            return true;
+        }
 
         [NonSerialized] Bounds frameBounds;
         [NonSerialized] int boundsFrame = -1;
@@ -92,14 +108,6 @@ namespace UnityEngine
             if (distance < 0) distance = -b + Mathf.Sqrt(disc);
             return distance >= 0;
         }
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public Vector3 center;
-        public float radius = 0.5f, height = 2f;
-        public int direction = 1;
-        public override Bounds bounds { get { return Box(center, new Vector3(radius * 2, Mathf.Max(height, radius * 2), radius * 2)); } }
     }
 
     public class MeshCollider : Collider
@@ -168,25 +176,17 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public float mass = 1f, drag;
         public bool useGravity = true, isKinematic;
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force * Time.fixedDeltaTime / mass; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                default: velocity += force; break;
-            }
-        }
+        /// <summary>Changes the velocity by force over one physics step.</summary>
+        public void AddForce(Vector3 force) { velocity += force * Time.fixedDeltaTime; }
     }
 
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        public const int DefaultRaycastLayers = ~(1 << 2);
+        /// <summary>Rays pass through objects on this layer.</summary>
+        static readonly int unseenByRays = LayerMask.NameToLayer("Ignore Raycast");
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static (int version, List<Collider> list) live;
@@ -197,20 +197,19 @@ namespace UnityEngine
             return live.list;
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, float maxDistance) { return Raycast(ray, out RaycastHit hit, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, DefaultRaycastLayers); }
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
+        public static bool Raycast(Ray ray, float maxDistance) { return Raycast(ray, out RaycastHit hit, maxDistance); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(new Ray(origin, direction), out RaycastHit hit, maxDistance); }
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { return Raycast(new Ray(origin, direction), out hitInfo, maxDistance); }
 
         /// <summary>The nearest enabled collider along the ray, triggers included, never one that holds the ray's origin.</summary>
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
             float best = float.MaxValue;
             foreach (Collider c in Colliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || c.Contains(ray.origin)) continue;
+                if (c.gameObject.layer == unseenByRays || c.Contains(ray.origin)) continue;
                 if (c.Intersect(ray, out float d) && d <= maxDistance + 1e-4f && d < best)
                 {
                     best = d;
@@ -244,7 +243,6 @@ namespace UnityEngine
             {
                 if (body.isKinematic || !body.gameObject.activeInHierarchy) continue;
                 if (body.useGravity) body.velocity += gravity * Time.fixedDeltaTime;
-                if (body.drag > 0) body.velocity *= Mathf.Clamp01(1 - body.drag * Time.fixedDeltaTime);
                 Vector3 before = body.transform.position;
                 body.transform.position = before + body.velocity * Time.fixedDeltaTime;
                 Collider own = Solid(body);

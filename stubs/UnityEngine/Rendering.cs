@@ -114,8 +114,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        /// <summary>The mesh's local box; a unit cube unless the host says otherwise.</summary>
-        public Bounds localBounds = new Bounds(Vector3.zero, Vector3.one);
         Material[] slots = new Material[0];
         [NonSerialized] bool[] owned = new bool[0];  // slot holds this renderer's own copy
         [NonSerialized] Dictionary<int, MaterialPropertyBlock> blocks = new Dictionary<int, MaterialPropertyBlock>();
@@ -162,17 +160,15 @@ namespace UnityEngine
             return slots[i];
         }
 
-        /// <summary>World-space box around the local box under this transform.</summary>
+        /// <summary>World-space box around the mesh (every mesh here is a unit cube) under this transform.</summary>
         public Bounds bounds
         {
             get
             {
-                Vector3 c = localBounds.center, e = localBounds.extents;
                 Vector3 min = Vector3.zero, max = Vector3.zero;
                 for (int i = 0; i < 8; i++)
                 {
-                    Vector3 p = transform.TransformPoint(new Vector3(
-                        c.x + ((i & 1) == 0 ? -e.x : e.x), c.y + ((i & 2) == 0 ? -e.y : e.y), c.z + ((i & 4) == 0 ? -e.z : e.z)));
+                    Vector3 p = transform.TransformPoint(new Vector3((i & 1) == 0 ? -0.5f : 0.5f, (i & 2) == 0 ? -0.5f : 0.5f, (i & 4) == 0 ? -0.5f : 0.5f));
                     if (i == 0) { min = p; max = p; continue; }
                     min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
                     max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
@@ -217,7 +213,7 @@ namespace UnityEngine
 
         public void SetPosition(int index, Vector3 position)
         {
-            if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
+            if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer on " + name + " has no point " + index); return; }
             positions[index] = position;
         }
 
@@ -236,7 +232,6 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public RenderTexture targetTexture;
-        float aspectOverride = -1f;
 
         /// <summary>The first enabled camera tagged MainCamera on an active scene object.</summary>
         public static Camera main
@@ -252,11 +247,7 @@ namespace UnityEngine
         public int pixelWidth { get { return targetTexture != null ? targetTexture.width : 1920; } }
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : 1080; } }
 
-        public float aspect
-        {
-            get { return aspectOverride > 0 ? aspectOverride : (float)pixelWidth / Math.Max(1, pixelHeight); }
-            set { aspectOverride = value; }
-        }
+        public float aspect { get { return (float)pixelWidth / Math.Max(1, pixelHeight); } }
 
         /// <summary>A ray from the near plane through a viewport point (0..1 each way).</summary>
         public Ray ViewportPointToRay(Vector3 pos)

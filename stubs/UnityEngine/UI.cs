@@ -148,7 +148,7 @@ namespace TMPro
     {
         public virtual string text { get; set; } = "";
 
-        public void SetText(string sourceText) { text = sourceText; }
+        public void SetText(string value) { text = value; }
     }
 
     public class TextMeshProUGUI : TMP_Text { }
