@@ -12,7 +12,7 @@ using UnityEngine;
 
 namespace Photon.Pun
 {
-    public enum RpcTarget { All, Others, AllBuffered, OthersBuffered, AllBufferedViaServer }
+    public enum RpcTarget { Others, AllBuffered, OthersBuffered, AllBufferedViaServer }
 
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class PunRPC : Attribute { }
@@ -81,7 +81,7 @@ namespace Photon.Pun
             SentRpc sent = new SentRpc(ViewID, methodName, target, parameters);
             PhotonNetwork.SentRpcs.Add(sent);
             Engine.Output(sent.ToString());
-            bool runsHere = target == RpcTarget.All || target == RpcTarget.AllBuffered || target == RpcTarget.AllBufferedViaServer;
+            bool runsHere = target == RpcTarget.AllBuffered || target == RpcTarget.AllBufferedViaServer;
             if (runsHere) Execute(methodName, parameters);
         }
 

@@ -160,14 +160,13 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
         {
             foreach (Component c in components.ToArray())
                 if (c is MonoBehaviour m && !c.destroyed)
-                    Engine.Call(m, methodName, value == null ? null : new[] { value });
+                    Engine.Call(m, methodName, null);
         }
 
-        public static GameObject Find(string name) { return Engine.SceneObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy); }
         public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {

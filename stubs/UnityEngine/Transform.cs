@@ -57,8 +57,6 @@ namespace UnityEngine
         /// <summary>Turns about its own axes.</summary>
         public void Rotate(Vector3 eulers) { localRotation = localRot * Quaternion.Euler(eulers); }
 
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
