@@ -197,7 +197,8 @@ namespace Photon.Pun
         }
 
 
-        /// <summary>Called by the engine at the end of every frame.</summary>
+        /// <summary>Called by the engine at the end of every frame, before its destroys: what leaving destroys is gone
+        /// before any script reads the client as disconnected.</summary>
         internal static void Tick()
         {
             Action[] batch = pending.ToArray();

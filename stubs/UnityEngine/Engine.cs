@@ -140,8 +140,8 @@ namespace UnityEngine
             RunCoroutines();
             RunInvokes();
             RunBehaviours(null, "LateUpdate");
-            FlushDestroy();
             Photon.Pun.PhotonNetwork.Tick();
+            FlushDestroy();
             if (pendingScene != null) LoadSceneNow(pendingScene);
         }
 

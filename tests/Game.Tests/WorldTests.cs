@@ -196,6 +196,7 @@ namespace Game.Tests
             Run("wait 30", "frames 5");
             Assert.Equal("Launcher", SceneManager.GetActiveScene().name);
             Assert.False(PhotonNetwork.IsConnected);
+            Assert.Empty(Engine.Exceptions);
         }
 
         [Fact]
