@@ -98,7 +98,7 @@ namespace UnityEngine.EventSystems
     /// <summary>
     /// Pointer events for the host's click/enter/exit commands. A click goes to the first object,
     /// from the target up through its parents, that has an enabled click handler; enter and exit go
-    /// to the target and each of its parents. Each returns whether any handler ran.
+    /// to the target and each of its parents. Each returns whether any handler ran. A handler's exception is logged.
     /// </summary>
     public static class ExecuteEvents
     {
@@ -131,7 +131,7 @@ namespace UnityEngine.EventSystems
                     if (handler == null || !c) continue;
                     Behaviour b = c as Behaviour;
                     if (b != null && !b.enabled) continue;
-                    call(handler, data);
+                    try { call(handler, data); } catch (Exception e) { Engine.LogException(e); }
                     here = true;
                 }
                 any |= here;
