@@ -153,7 +153,7 @@ namespace UnityEngine
             {
                 if (m.destroyed || !m.awoken || !m.isActiveAndEnabled || !Live(m)) continue;
                 if (startMessage != null && !m.started) { m.started = true; Call(m, startMessage, null); }
-                else if (message != null && m.started) Call(m, message, null);
+                if (message != null && m.started) Call(m, message, null);
             }
         }
 

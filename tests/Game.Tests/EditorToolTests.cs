@@ -18,7 +18,7 @@ namespace Game.Tests
                 "set \"Level Creator\" CreateLevelPrefab levelName Ice",
                 "set \"Level Creator\" CreateLevelPrefab makeLevel true",
                 "set \"Basic Scatter Wand\" WandScript wand.rarity Super",
-                "frames 2");
+                "frames 1");
 
             MeshRenderer rock = Find("Lobby Rock").GetComponent<MeshRenderer>();
             MaterialPropertyBlock block = new MaterialPropertyBlock();
