@@ -317,6 +317,7 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, bool> bools = new Dictionary<string, bool>();
         [NonSerialized] Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         [NonSerialized] List<string> triggersSet = new List<string>();
+        [NonSerialized] HashSet<string> unused = new HashSet<string>();
 
         /// <summary>Every trigger set so far, in order.</summary>
         public IReadOnlyList<string> TriggersSet { get { return triggersSet; } }
@@ -328,9 +329,12 @@ namespace UnityEngine
             events.Add(new TriggerEvent { trigger = trigger, message = message, delay = delay });
         }
 
+        /// <summary>A trigger set again before the frame's animation step uses it is still one trigger.</summary>
         public void SetTrigger(string name)
         {
             triggersSet.Add(name);
+            if (!unused.Add(name)) return;
+            Engine.Invoke(this, 0f, () => unused.Remove(name));
             SendEvents(name);
         }
 

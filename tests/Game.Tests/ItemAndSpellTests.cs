@@ -248,7 +248,7 @@ namespace Game.Tests
 
             Run("set \"Basic Scatter Wand\" WandScript wand.type Orb", "set \"Basic Scatter Wand\" WandScript wand.subType Auto",
                 "wait 2.5", "hold Mouse0", "wait 1");
-            Assert.True(Projectiles >= 4);
+            Assert.Equal(4, Projectiles);
             Run("release Mouse0", "wait 2.5", "set \"Basic Scatter Wand\" WandScript wand.subType Charged", "hold Mouse0", "wait 1");
             Assert.True(wand.damage >= wand.baseDamage + 5);
             Run("release Mouse0");
