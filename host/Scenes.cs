@@ -156,7 +156,8 @@ namespace Host
 
         static void TutorialIsland()
         {
-            Cube("Tutorial Ground", null, new Vector3(72, -0.5f, 105), new Vector3(100, 1, 100), new Color(0.2f, 0.6f, 0.2f), true);
+            // Its top at -1: the feet of the test player LevelTester spawns at (72, 0, 105).
+            Cube("Tutorial Ground", null, new Vector3(72, -1.5f, 105), new Vector3(100, 1, 100), new Color(0.2f, 0.6f, 0.2f), true);
             GameObject rock = Cube("Tutorial Rock", null, new Vector3(72, 2, 120), Vector3.one * 4, new Color(0.3f, 0.3f, 0.9f), true);
             rock.AddComponent<ColorChanger>();
             rock.AddComponent<MaterialDrainValue>();

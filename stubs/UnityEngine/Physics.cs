@@ -113,18 +113,23 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f, height = 2f, stepOffset = 0.3f;
+        public float radius = 0.5f, height = 2f, stepOffset = 0.4f;   // over a lying wand, not onto a potion or a built floor
         [NonSerialized] public bool isGrounded;
         [NonSerialized] public Vector3 velocity;
+        [NonSerialized] List<Collider> inside = new List<Collider>();
 
         public override Bounds bounds { get { return Box(center, new Vector3(radius * 2, Mathf.Max(height, radius * 2), radius * 2)); } }
 
-        /// <summary>Moves by motion, sliding along solid colliders: each axis that would enter one is held back.</summary>
+        /// <summary>Moves by motion, sliding along solid colliders: each axis that would enter one is held back. It steps up
+        /// only onto what lies within stepOffset of its feet; what it already stands in higher up (a wand dropped at its
+        /// feet) neither lifts nor holds it.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
             CollisionFlags flags = CollisionFlags.None;
             Vector3 start = transform.position;
             isGrounded = false;
+            inside.Clear();
+            inside.AddRange(Blockers().Where(c => c.FrameBounds.max.y > bounds.min.y + stepOffset));
             foreach (Vector3 axis in new[] { Vector3.right, Vector3.forward })
             {
                 Vector3 before = transform.position;
@@ -161,7 +166,8 @@ namespace UnityEngine
         {
             Bounds own = bounds;
             if (own.max.y < fromBottom) own.max = new Vector3(own.max.x, fromBottom, own.max.z);
-            return Physics.Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && Physics.Overlap(this, own, c, c.FrameBounds, 1e-3f)).ToList();
+            return Physics.Colliders().Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && !inside.Contains(c)
+                && Physics.Overlap(this, own, c, c.FrameBounds, 1e-3f)).ToList();
         }
     }
 

@@ -65,6 +65,7 @@ namespace Game.Tests
 
             Run("press F", "frames 30");
             Assert.Null(wand.transform.parent);
+            Assert.True(Me.transform.position.y < 1.2f);   // not lifted onto the wand it dropped
             Assert.False(wand.GetComponent<WandScript>().pickedUp);
             Assert.Null(Me.inventory[0]);
             Assert.Equal(0, Find("Slot 1").transform.childCount - 1);
