@@ -17,7 +17,7 @@ namespace Game.Tests
                 "set \"Snap Cube\" SnapNScale yRot -90",
                 "set \"Level Creator\" CreateLevelPrefab levelName Ice",
                 "set \"Level Creator\" CreateLevelPrefab makeLevel true",
-                "frames 2");
+                "frames 1");
 
             MeshRenderer rock = Find("Lobby Rock").GetComponent<MeshRenderer>();
             MaterialPropertyBlock block = new MaterialPropertyBlock();

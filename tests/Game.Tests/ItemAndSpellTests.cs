@@ -65,6 +65,7 @@ namespace Game.Tests
 
             Run("press F", "frames 30");
             Assert.Null(wand.transform.parent);
+            Assert.True(Me.transform.position.y < 1.2f);   // not lifted onto the wand it dropped
             Assert.False(wand.GetComponent<WandScript>().pickedUp);
             Assert.Null(Me.inventory[0]);
             Assert.Equal(0, Find("Slot 1").transform.childCount - 1);
@@ -245,7 +246,7 @@ namespace Game.Tests
 
             Run("set \"Basic Scatter Wand\" WandScript wand.type Beam", "set \"Basic Scatter Wand\" WandScript wand.subType Auto",
                 "wait 2.5", "hold Mouse0", "wait 1");
-            Assert.True(Projectiles >= 4);
+            Assert.Equal(4, Projectiles);
             Run("release Mouse0", "wait 2.5", "set \"Basic Scatter Wand\" WandScript wand.type Orb",
                 "set \"Basic Scatter Wand\" WandScript wand.subType Charged", "hold Mouse0", "wait 1");
             Assert.True(wand.damage >= wand.baseDamage + 5);
