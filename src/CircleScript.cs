@@ -33,6 +33,9 @@ public class CircleScript : MonoBehaviour
 
     private CircleTimeDisplay circleTimeDisplay;
 
+    private bool shrinking;
+    private Coroutine playerInStorm;
+
     void Start()
     {
         // The script sits on a child, so the scaled and moved object is the parent.
@@ -107,7 +110,7 @@ public class CircleScript : MonoBehaviour
         //code so that we reload the circle timer UI to display the next time that the circle will shrink. 
         if(circleTimeDisplay)
         {
-            circleTimeDisplay.SetNextStormTime(Time.unscaledTime + stormTimes[circleNum]);
+            circleTimeDisplay.SetNextStormTime(((PhotonNetwork.IsConnected) ? (float)PhotonNetwork.Time : Time.unscaledTime) + stormTimes[circleNum]);
         }
             
 
@@ -162,8 +165,10 @@ public class CircleScript : MonoBehaviour
                 return;
 
             // Damage starts after 0.5s and repeats every second until OnTriggerEnter clears
-            // inStorm.
-            StartCoroutine(PlayerInStorm(col.gameObject));
+            // inStorm; a loop left running from an earlier exit stops first.
+            if (playerInStorm != null)
+                StopCoroutine(playerInStorm);
+            playerInStorm = StartCoroutine(PlayerInStorm(col.gameObject));
         }
 
     }
@@ -214,6 +219,11 @@ public class CircleScript : MonoBehaviour
     //Shrinks the circle
     private IEnumerator ShrinkCircleToPoints(Vector2 circlePoints)
     {
+        // Shrinks that arrive together (buffered ones replayed on joining) run one after another.
+        while (shrinking)
+            yield return null;
+        shrinking = true;
+
         float t = 0;
 
         Vector3 myStartScale = circle.localScale;
@@ -271,6 +281,7 @@ public class CircleScript : MonoBehaviour
 
         // Only after the lerp finishes, so circleSize stays the target throughout the shrink.
         AdjustSize();
+        shrinking = false;
     }
 
     //Shrinks the circle through each of the timed storm stages, then keeps shrinking it

@@ -336,7 +336,8 @@ public class ColorChanger : MonoBehaviour
         if (!colorChangeMat || colorChangeMat.name != "ColorChangerMat")
         {
             string[] guids = AssetDatabase.FindAssets("ColorChangerMat");
-            colorChangeMat = AssetDatabase.LoadAssetAtPath<Material>(AssetDatabase.GUIDToAssetPath(guids[0]));
+            if (guids.Length > 0)
+                colorChangeMat = AssetDatabase.LoadAssetAtPath<Material>(AssetDatabase.GUIDToAssetPath(guids[0]));
         }
 #endif
     }

@@ -18,6 +18,7 @@ public class CreateLevelPrefab : MonoBehaviour
     [BoolToButton("")]
     public bool destroyMe = false;
 
+#if UNITY_EDITOR
     private void OnValidate()
     {
         if (gameObject.activeInHierarchy && makeLevel && defaultLevel)
@@ -72,14 +73,15 @@ public class CreateLevelPrefab : MonoBehaviour
             };
         }
     }
+#endif
 
     private void Update()
     {
         if (transform.childCount > 0)
         {
-            foreach(Transform child in transform)
+            for (int i = transform.childCount - 1; i >= 0; i--)
             {
-                child.parent = null;
+                transform.GetChild(i).parent = null;
             }
         }
     }

@@ -4,7 +4,9 @@ using Photon.Pun;
 using Photon.Realtime;
 using UnityEngine.UI;
 using System.Linq;
+#if UNITY_EDITOR
 using UnityEditor;
+#endif
 using System;
 
 public class GameGenerator : MonoBehaviour
@@ -25,6 +27,7 @@ public class GameGenerator : MonoBehaviour
     private PhotonView view;
     public GridHandler gridHandler;
 
+#if UNITY_EDITOR
     [ContextMenu("Collect Assets")]
     private void CollectAssets()
     {
@@ -61,6 +64,7 @@ public class GameGenerator : MonoBehaviour
             }
 
     }
+#endif
 
     void Awake()
     {
@@ -88,10 +92,12 @@ public class GameGenerator : MonoBehaviour
         }
     }
 
+#if UNITY_EDITOR
     private void OnValidate()
     {
         CollectAssets();
     }
+#endif
 
     public void SendRandomSeed(int randomSeed)
     {

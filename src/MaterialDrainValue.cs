@@ -66,11 +66,12 @@ public class MaterialDrainValue : MonoBehaviour
     public static MaterialDrainValue GetMaterialDrainValue(int index)
     {
         // FindObjectsOfTypeAll also returns inactive objects, so a disabled object can still be
-        // found by index.
+        // found by index. It returns loaded prefabs too, whose index is never assigned, so only
+        // objects in a scene count.
         MaterialDrainValue[] drainValues = Resources.FindObjectsOfTypeAll<MaterialDrainValue>();
         for (int i = 0; i < drainValues.Length; i++)
         {
-            if (drainValues[i].index == index)
+            if (drainValues[i].index == index && drainValues[i].gameObject.scene.IsValid())
                 return drainValues[i];
         }
         return null;

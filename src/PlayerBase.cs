@@ -1209,7 +1209,8 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             activeItemNum = lastItemNum;
             NewActiveItem(inventory[activeItemNum]);
             SetActiveItem();
-            item = activeItem;
+            if (item == builderWand)
+                item = activeItem;
             if (item == null)
             {
                 return;
@@ -1289,7 +1290,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
                     }
                 }
             }
-            ItemDisplays.itemDisplay.RemoveItem(activeItemNum);
+            ItemDisplays.itemDisplay.RemoveItem(itemIndex);
         }
     }
 

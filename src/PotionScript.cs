@@ -218,7 +218,7 @@ public class PotionScript : ItemScript {
     /// </summary>
     void SwapItems(bool itemToDrop, bool localPlayer = true) {
         if (itemToDrop) {
-            if (photonView && PhotonNetwork.IsConnected) {
+            if (photonView && PhotonNetwork.IsConnected && localPlayer) {
 
                 if (!playerBase.activeItem.GetComponent<ItemScript>().stackable) {
                     PhotonDebugger.IncrementNumberOfMessages("drop potion");
@@ -226,7 +226,7 @@ public class PotionScript : ItemScript {
                 }
                 else {
                     PhotonDebugger.IncrementNumberOfMessages("drop potion stack");
-                    photonView.RPC("DropItemStack", RpcTarget.AllBufferedViaServer, playerBase.photonView.Owner.ActorNumber, playerBase.activeItem.GetPhotonView().ViewID, 0.0f, Vector3.zero, stackNumber);
+                    photonView.RPC("DropItemStack", RpcTarget.AllBufferedViaServer, playerBase.photonView.Owner.ActorNumber, playerBase.activeItem.GetPhotonView().ViewID, 0.0f, Vector3.zero, playerBase.activeItem.GetComponent<ItemScript>().stackNumber);
                 }
             }
 

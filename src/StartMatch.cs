@@ -33,23 +33,26 @@ public class StartMatch : MonoBehaviour {
 
 
 	IEnumerator FinishLoadingThenStart () {
-		foreach (KeyValuePair<int, Player> entry in PhotonNetwork.CurrentRoom.Players)
-		{
-			// One unready player stops this pass. The check reruns a second later in a fresh
-			// coroutine, and this one ends.
-			if (entry.Value.CustomProperties ["READY"] == null || !(bool)entry.Value.CustomProperties ["READY"]) {
-				yield return new WaitForSeconds (1f);
-				StartCoroutine (FinishLoadingThenStart ());
-				yield break;
+		// Offline there is no room to wait for: the match starts at once.
+		if (PhotonNetwork.InRoom) {
+			foreach (KeyValuePair<int, Player> entry in PhotonNetwork.CurrentRoom.Players)
+			{
+				// One unready player stops this pass. The check reruns a second later in a fresh
+				// coroutine, and this one ends.
+				if (entry.Value.CustomProperties ["READY"] == null || !(bool)entry.Value.CustomProperties ["READY"]) {
+					yield return new WaitForSeconds (1f);
+					StartCoroutine (FinishLoadingThenStart ());
+					yield break;
+				}
 			}
+
+			// Sets SCENE_IS_READY in the room's existing property table, whether or not another
+			// client has set it already.
+			ExitGames.Client.Photon.Hashtable hash = PhotonNetwork.CurrentRoom.CustomProperties;
+			hash ["SCENE_IS_READY"] = true;
+
+			PhotonNetwork.CurrentRoom.SetCustomProperties (hash);
 		}
-
-		// Adds to the room's existing property table. Hashtable.Add throws if SCENE_IS_READY is
-		// already there.
-		ExitGames.Client.Photon.Hashtable hash = PhotonNetwork.CurrentRoom.CustomProperties;
-		hash.Add ("SCENE_IS_READY", true);
-
-		PhotonNetwork.CurrentRoom.SetCustomProperties (hash);
 		StaticLoadingScreen.SetActive (false);
 		mapScript.OpenMapForPlayerToChooseLocationForDrop ();
 		StartCoroutine (SpawnPlayers ());

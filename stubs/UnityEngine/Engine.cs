@@ -548,6 +548,7 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
+        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager

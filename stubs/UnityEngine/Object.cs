@@ -84,6 +84,7 @@ namespace UnityEngine
         }
 
         internal bool InScene { get { return !destroyed && !Root.isAsset; } }
+        public SceneManagement.Scene scene { get { return InScene ? SceneManagement.SceneManager.GetActiveScene() : default(SceneManagement.Scene); } }
         internal GameObject Root { get { Transform t = ownTransform; while (t.parent != null) t = t.parent; return t.gameObject; } }
 
         public void SetActive(bool value)
@@ -216,6 +217,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { routine.done = true; }
     }
 
     public class YieldInstruction { }

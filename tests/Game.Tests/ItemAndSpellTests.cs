@@ -144,6 +144,7 @@ namespace Game.Tests
             PotionScript[] world = Lying();
             Assert.Equal(1, held.stackNumber);
             Assert.Equal(5, Assert.Single(world).stackNumber);
+            Assert.Equal(new[] { 5 }, PhotonNetwork.SentRpcs.Where(r => r.Method == "DropItemStack").Select(r => (int)r.Args[4]).Distinct());
 
             Run("press E", "frames 2");                // 1 + 5: the held stack fills to 5, the rest stays in the world
             Assert.Equal(5, held.stackNumber);
@@ -222,6 +223,10 @@ namespace Game.Tests
             Run($"rpc {pid} DropItemStack 2 {pid} 0 0,0,0 3");
             Assert.Null(potion.transform.parent);
             Assert.Equal(3, potion.stackNumber);
+
+            Run($"rpc {id} PickUpWand 2 {id}", $"rpc {pid} PickUpOrAddPotion 2 {pid}");   // Bob swaps the wand for the potion
+            Assert.Null(wand.transform.parent);
+            Assert.Equal(0, Sent("DropItem"));   // Bob's own client tells the others
             Assert.Empty(Engine.Exceptions);
         }
 

@@ -140,7 +140,9 @@ namespace Game.Tests
             Assert.Matches("^0:3[0-9]$", Text("Storm Timer"));
             Assert.Equal(Color.white, background.color);
             Assert.False(Find("Smog").activeSelf);
-            Run("set Storm Transform position 3000,-150,3000", "wait 3.2");
+            // Out, back in and out again within half a second: one second's damage at a time, not two.
+            Run("set Storm Transform position 3000,-150,3000", "frames 2", "set Storm Transform position 0,-150,0", "frames 2",
+                "set Storm Transform position 3000,-150,3000", "wait 3.2");
             Assert.Equal(97f, Me.playerHealth);
             Assert.True(Find("Smog").activeSelf);
             Run("set Storm Transform position 0,-150,0", "wait 35");
@@ -158,6 +160,20 @@ namespace Game.Tests
             Assert.Contains(health - Me.playerHealth, new[] { 6f, 8f });
             Run("wait 40");                    // the second shrink reaches the others too
             Assert.Equal(2, Count("RPC StartCircleShrinkToPoints"));
+        }
+
+        [Fact]
+        public void ShrinksThatArriveTogetherRunOneAfterAnother()
+        {
+            StartMatchWithBob();
+            int view = Find("Storm Circle").GetComponent<PhotonView>().ViewID;
+            // As buffered shrinks reach a client that joins late: each one takes its stage in turn.
+            Run($"rpc {view} StartCircleShrinkToPoints 0,0", $"rpc {view} StartCircleShrinkToPoints 0,0", "wait 46");
+            Assert.Contains("900", Lines);
+            Assert.DoesNotContain("450", Lines);
+            Run("wait 30");
+            Assert.Contains("450", Lines);
+            Assert.DoesNotContain("225", Lines);
         }
 
         [Fact]
@@ -180,6 +196,7 @@ namespace Game.Tests
             Match("Normal Burst Wand", 0, 0, "Bob", "Carl");
             Run("press E", "frames 2");
             GameObject wand = Me.activeItem;
+            Run("press Alpha2", "frames 1", "press Q", "frames 1");   // defeated in build mode, the wand in another slot
             Vector3 at = Me.transform.position;
             Run(Invariant($"rpc 3001 FireProjectile 3001 3 0,0,1 {at.x},{at.y},{at.z} 0,0,1 1,1,1 0,0,0 100 1001"), "frames 3");
             Assert.Equal("2", Text("Players Remaining"));
