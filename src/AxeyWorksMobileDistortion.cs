@@ -2,16 +2,16 @@ using UnityEngine;
 
 public class AxeyWorksMobileDistortion : MonoBehaviour
 {
-    private Material Material;
+    private Material material;
 
     private void Start()
     {
-        Material = GetComponent<Renderer>().material;
+        material = GetComponent<Renderer>().material;
     }
 
     private void Update()
     {
-        Vector4 waveAndDistance = Material.GetVector("_WaveAndDistance");
+        Vector4 waveAndDistance = material.GetVector("_WaveAndDistance");
 
         float wind = waveAndDistance.w;
 
@@ -20,6 +20,6 @@ public class AxeyWorksMobileDistortion : MonoBehaviour
         waveAndDistance.x += waveByTime;
         waveAndDistance.y -= waveByTime;
 
-        Material.SetVector("_WaveAndDistance", new Vector4(waveAndDistance.x, waveAndDistance.y, waveAndDistance.z, waveAndDistance.w));
+        material.SetVector("_WaveAndDistance", new Vector4(waveAndDistance.x, waveAndDistance.y, waveAndDistance.z, waveAndDistance.w));
     }
 }

@@ -63,14 +63,14 @@ public class CircleScript : MonoBehaviour
         // before the first countdown starts.
         foreach(Player p in Photon.Pun.PhotonNetwork.PlayerListOthers)
         {
-            ExitGames.Client.Photon.Hashtable CustomeValue = p.CustomProperties;
+            ExitGames.Client.Photon.Hashtable customProperties = p.CustomProperties;
 
-            if (CustomeValue.ContainsKey("READY"))
+            if (customProperties.ContainsKey("READY"))
             {
-                if ((bool)CustomeValue["READY"] == false)
+                if ((bool)customProperties["READY"] == false)
                 {
                     yield return new WaitForSecondsRealtime(0.2f);
-                    p.CustomProperties = CustomeValue;
+                    p.CustomProperties = customProperties;
                 }
             }
         }

@@ -38,32 +38,32 @@ public class CreateLevelPrefab : MonoBehaviour
             levelTerrain.name = levelName + " Terrain";
             levelTerrain.transform.SetParent(newLevel.transform);
 
-            string[] temp1 = AssetDatabase.FindAssets("t:Texture2D", new[] { "Assets/Textures/Terrain Textures" });
-            TerrainData terrainDataData = levelTerrain.GetComponent<Terrain>().terrainData;
-            SplatPrototype[] splats = new SplatPrototype[temp1.Length];
+            string[] textureGuids = AssetDatabase.FindAssets("t:Texture2D", new[] { "Assets/Textures/Terrain Textures" });
+            TerrainData levelTerrainData = levelTerrain.GetComponent<Terrain>().terrainData;
+            SplatPrototype[] splats = new SplatPrototype[textureGuids.Length];
 
-            for (int i = 0; i < temp1.Length; i++)
+            for (int i = 0; i < textureGuids.Length; i++)
             {
-                var asset = AssetDatabase.GUIDToAssetPath(temp1[i]);
+                var asset = AssetDatabase.GUIDToAssetPath(textureGuids[i]);
                 splats[i] = new SplatPrototype();
                 splats[i].texture = AssetDatabase.LoadAssetAtPath<Texture2D>(asset);
             }
 
-            var offset = terrainDataData.heightmapWidth;
-            var offset_x = terrainDataData.heightmapHeight;
+            var width = levelTerrainData.heightmapWidth;
+            var height = levelTerrainData.heightmapHeight;
 
-            Debug.Log(offset + ", " + offset_x);
+            Debug.Log(width + ", " + height);
 
-            float[,] HeightValue = terrainDataData.GetHeights(0, 0, offset, offset_x);
-            for (int x = 0; x < offset; x++)
+            float[,] heights = levelTerrainData.GetHeights(0, 0, width, height);
+            for (int x = 0; x < width; x++)
             {
-                for (int y = 0; y < offset_x; y++)
+                for (int y = 0; y < height; y++)
                 {
-                    HeightValue[x, y] = 0.5f + 0.5f - 0.5f;
+                    heights[x, y] = 0.5f + 0.5f - 0.5f;
                 }
             }
 
-            levelTerrain.GetComponent<Terrain>().terrainData.SetHeights(0, 0, HeightValue);
+            levelTerrain.GetComponent<Terrain>().terrainData.SetHeights(0, 0, heights);
             levelTerrain.GetComponent<Terrain>().terrainData.splatPrototypes = splats;
 
             destroyMe = true;

@@ -180,11 +180,11 @@ public class MaterialDrainValue : MonoBehaviour
             return false;
 
         timerStart = true;
-        float morale = llama ? 15 : 5;
+        float drainRate = llama ? 15 : 5;
 
         // gScale rises by deltaTime * rate / totalEnergy, so an object grays fully once the player
         // has gained totalEnergy; at rate 5 and totalEnergy 1.5 that takes 0.3 seconds.
-        float change = Time.deltaTime * morale / totalEnergy;
+        float change = Time.deltaTime * drainRate / totalEnergy;
 
         if (buildScript)
         {
@@ -194,7 +194,7 @@ public class MaterialDrainValue : MonoBehaviour
         }
 
         Drain(change);
-        player.gainedEnergy += Time.deltaTime * morale;
+        player.gainedEnergy += Time.deltaTime * drainRate;
         if(player.gainedEnergy < 0)
             player.gainedEnergy = 0;
 

@@ -1257,7 +1257,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
             wand.HideParticleEffects();
         }
 
-        if (photonView && (!photonView.IsMine && PhotonNetwork.IsConnected)) { inventory.RemoveAll(GameObject => GameObject == null); }
+        if (photonView && (!photonView.IsMine && PhotonNetwork.IsConnected)) { inventory.RemoveAll(slot => slot == null); }
         else
         {
             PhotonView itemPhotonView;

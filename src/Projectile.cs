@@ -22,9 +22,9 @@ public class Projectile : MonoBehaviour {
 
     void OnTriggerEnter(Collider collider) {
 
-        GameObject gameObject = collider.gameObject;
-        if (gameObject.tag == "Player") {
-            PhotonView photonView = gameObject.GetComponent<PhotonView>();
+        GameObject hitObject = collider.gameObject;
+        if (hitObject.tag == "Player") {
+            PhotonView photonView = hitObject.GetComponent<PhotonView>();
             if (!photonView) {
 
                 return;
@@ -39,7 +39,7 @@ public class Projectile : MonoBehaviour {
                 return;
             }
 
-            PlayerBase playerBase = gameObject.GetComponent<PlayerBase>();
+            PlayerBase playerBase = hitObject.GetComponent<PlayerBase>();
             float playerHealthBeforeProjHit = playerBase.playerHealth;
 
             PhotonView shooterView = PhotonView.Find(OwnerViewID);
@@ -51,7 +51,7 @@ public class Projectile : MonoBehaviour {
             playerBase.photonView.RPC("ProjectileHit", RpcTarget.AllBufferedViaServer, projectileID, photonView.ViewID, OwnerViewID, dead);
             playerBase.ProjectileHit(projectileID, photonView.ViewID, OwnerViewID, dead);
         }
-        else if (gameObject.tag == "Building") {
+        else if (hitObject.tag == "Building") {
 
             // Proceeds only if the first locally owned player is the shooter; any other local
             // player returns. With no local player found, the loop ends and the damage still
@@ -78,7 +78,7 @@ public class Projectile : MonoBehaviour {
             Build buildScript = buildObject.GetComponent<Build>();
 
             // Expects the hit collider two levels below the object holding BlockHealth.
-            BlockHealth blockHealth = gameObject.transform.parent.parent.gameObject.GetComponent<BlockHealth>();
+            BlockHealth blockHealth = hitObject.transform.parent.parent.gameObject.GetComponent<BlockHealth>();
 
             // The Build manager records the damage by grid node index before the block's own
             // health changes. Only building hits remove the projectile.

@@ -204,14 +204,14 @@ public class WandScript : ItemScript {
             wand.damage = wand.maxDamage;
 
         // A rarity or type with no branch there leaves the speed fields untouched.
-        SetSpeelSpeed();
+        SetSpellSpeed();
     }
 
     /// <summary>
     /// Scatter has a fixed speed (all four equal). Orb starts at its max with a lower min. Burst
     /// and Beam start at their min with a higher max, e.g. Normal Beam runs 37.5 to 62.5.
     /// </summary>
-    private void SetSpeelSpeed() {
+    private void SetSpellSpeed() {
         if (wand.rarity == Rarity.Basic) {
             if (wand.type == WandType.Scatter)
                 wand.baseSpeed = wand.spellSpeed = wand.maxSpeed = wand.minSpeed = 20;
@@ -303,8 +303,8 @@ public class WandScript : ItemScript {
             }
             if (auras == 3) {
                 wand.aura3 = transform.GetChild(2);
-                var main2 = wand.aura3.GetComponent<ParticleSystem>().main;
-                main2.startColor = wand.aura3Color;
+                var main3 = wand.aura3.GetComponent<ParticleSystem>().main;
+                main3.startColor = wand.aura3Color;
             }
         }
     }
