@@ -20,6 +20,6 @@ public class AxeyWorksMobileDistortion : MonoBehaviour
         waveAndDistance.x += waveByTime;
         waveAndDistance.y -= waveByTime;
 
-        material.SetVector("_WaveAndDistance", new Vector4(waveAndDistance.x, waveAndDistance.y, waveAndDistance.z, waveAndDistance.w));
+        material.SetVector("_WaveAndDistance", waveAndDistance);
     }
 }

@@ -45,7 +45,7 @@ public class CircleScript : MonoBehaviour
         view = GetComponent<PhotonView>();
 
         //finds the circle timer display
-        GameObject gameManager = (GameObject.FindGameObjectWithTag("Game Manager"));
+        GameObject gameManager = GameObject.FindGameObjectWithTag("Game Manager");
         if (gameManager)
         {
             circleTimeDisplay = gameManager.GetComponent<CircleTimeDisplay>();
@@ -61,7 +61,7 @@ public class CircleScript : MonoBehaviour
     {
         // Loops over the other players, yielding 0.2s for any whose "READY" property is false,
         // before the first countdown starts.
-        foreach(Player p in Photon.Pun.PhotonNetwork.PlayerListOthers)
+        foreach(Player p in PhotonNetwork.PlayerListOthers)
         {
             ExitGames.Client.Photon.Hashtable customProperties = p.CustomProperties;
 

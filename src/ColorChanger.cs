@@ -115,7 +115,7 @@ public class ColorChanger : MonoBehaviour
 #if UNITY_EDITOR
             EditorApplication.delayCall += () =>
             {
-                DestroyImmediate(gameObject.GetComponent<MaterialDrainValue>().gameObject.GetComponent<MaterialDrainValue>());
+                DestroyImmediate(gameObject.GetComponent<MaterialDrainValue>());
             };
 #endif
         }

@@ -59,7 +59,7 @@ public class CreateLevelPrefab : MonoBehaviour
             {
                 for (int y = 0; y < height; y++)
                 {
-                    heights[x, y] = 0.5f + 0.5f - 0.5f;
+                    heights[x, y] = 0.5f;
                 }
             }
 

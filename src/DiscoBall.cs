@@ -54,11 +54,8 @@ public class DiscoBall : MonoBehaviour
 
         // Steps are per frame, not per second, so the speed of hue and tilt changes depends on
         // frame rate.
-        Vector3 tempColor = new Vector3(SpinColorWheel(color.x), SpinColorWheel(color.y), SpinColorWheel(color.z));
-        Vector3 tempAngle = new Vector3(UpdateAngle(angle.x, 0), UpdateAngle(angle.y, 1), UpdateAngle(angle.z, 2));
-
-        color = tempColor;
-        angle = tempAngle;
+        color = new Vector3(SpinColorWheel(color.x), SpinColorWheel(color.y), SpinColorWheel(color.z));
+        angle = new Vector3(UpdateAngle(angle.x, 0), UpdateAngle(angle.y, 1), UpdateAngle(angle.z, 2));
     }
 
     //Makes the lights spin through the colors of the hue wheel, wrapping back to the start

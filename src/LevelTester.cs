@@ -11,11 +11,11 @@ public class LevelTester : MonoBehaviour
         if (testPlayer != null)
             if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Tutorial Island")
             {
-                GameObject snowboarder = Instantiate(testPlayer, new Vector3(72f, 0, 105f), Quaternion.identity);
+                Instantiate(testPlayer, new Vector3(72f, 0, 105f), Quaternion.identity);
             }
             else
             {
-                GameObject snowboarder = Instantiate(testPlayer, new Vector3(0f, 200f, 0), Quaternion.identity);
+                Instantiate(testPlayer, new Vector3(0f, 200f, 0), Quaternion.identity);
             }
         else
             Debug.Log("There is no Test Player. Please attach a Test Player prefab to this script.");

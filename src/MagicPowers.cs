@@ -158,7 +158,6 @@ public class MagicPowers : MonoBehaviour
 
     void CheckCastInput(Wand wand)
     {
-        float dam = wand.damage;
         // A press is ignored when mana is 0 or below, but the cost is taken only after firing, so
         // mana can go negative.
         if (Input.GetButtonDown("Fire1") && playerBase.wandMana > 0)

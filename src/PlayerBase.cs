@@ -374,7 +374,6 @@ public class PlayerBase : MonoBehaviourPunCallbacks
 
         playerRotation.y = camPivot.eulerAngles.y;
         transform.eulerAngles = (AnimationWheel.toggleWheel || AnimationWheel.emoteActive) ? transform.eulerAngles : Vector3.Lerp(transform.eulerAngles, playerRotation, 1f);
-        Vector3 animY = new Vector3(-transform.eulerAngles.y, 0, 0);
         neckPivot.transform.eulerAngles = transform.eulerAngles;
         energyBeam.SetPosition(0, leftHand.transform.position);
         if (!canDrain)
@@ -445,9 +444,6 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         horizontalVelocity = Input.GetAxis("Horizontal") * transform.right * speed;
         upwardVelocity = transform.up * moveDirection.y;
         moveDirection = new Vector3(Input.GetAxis("Horizontal") * speed, moveDirection.y, Input.GetAxis("Vertical") * speed);
-
-
-        bool moveWalk = Input.GetAxisRaw("Horizontal") != 0 || Input.GetAxisRaw("Vertical") != 0 ? true : false;
 
         characterController.Move((forwardVelocity + horizontalVelocity + upwardVelocity) * Time.deltaTime);
     }

@@ -237,10 +237,10 @@ public class PotionScript : ItemScript {
             if (potion.type == PotionType.Health) {
                 // potionMats[0] is the health material and [1] the shield one, so the list needs
                 // both entries.
-                ItemDisplays.itemDisplay.AssignItem(potionPrefab, potionMats[0], gameObject.GetComponent<PotionScript>());
+                ItemDisplays.itemDisplay.AssignItem(potionPrefab, potionMats[0], this);
             }
             else {
-                ItemDisplays.itemDisplay.AssignItem(potionPrefab, potionMats[1], gameObject.GetComponent<PotionScript>());
+                ItemDisplays.itemDisplay.AssignItem(potionPrefab, potionMats[1], this);
             }
         }
 

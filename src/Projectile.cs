@@ -40,7 +40,6 @@ public class Projectile : MonoBehaviour {
             }
 
             PlayerBase playerBase = hitObject.GetComponent<PlayerBase>();
-            float playerHealthBeforeProjHit = playerBase.playerHealth;
 
             PhotonView shooterView = PhotonView.Find(OwnerViewID);
             bool dead = playerBase.DoDamage(damage, shooterView ? shooterView.GetComponent<PlayerBase>() : null);

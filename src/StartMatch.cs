@@ -118,7 +118,6 @@ public class StartMatch : MonoBehaviour {
 
 	Vector3 GetSpawnPointFromMapPoint (Vector2 mapPoint) {
 		// Map x and y map to world x and y; z is 0.
-		Vector3 spawnPoint = mapPoint;
-		return spawnPoint;
+		return mapPoint;
 	}
 }

@@ -136,7 +136,7 @@ public class Tinkercad : MonoBehaviour
 #if UNITY_EDITOR
             EditorApplication.delayCall += () =>
             {
-                DestroyImmediate(gameObject.GetComponent<MaterialDrainValue>().gameObject.GetComponent<MaterialDrainValue>());
+                DestroyImmediate(gameObject.GetComponent<MaterialDrainValue>());
             };
 #endif
         }

@@ -67,7 +67,7 @@ public class WandScript : ItemScript {
                 }
 
                 InitializeWand(col.gameObject);
-                ItemDisplays.itemDisplay.AssignItem(wandPrefab, this.gameObject.GetComponent<MeshRenderer>().material, this.gameObject.GetComponent<WandScript>());
+                ItemDisplays.itemDisplay.AssignItem(wandPrefab, this.gameObject.GetComponent<MeshRenderer>().material, this);
 
                 if (base.photonView && PhotonNetwork.IsConnected) {
                     PhotonDebugger.IncrementNumberOfMessages("pickup wand");
@@ -288,7 +288,7 @@ public class WandScript : ItemScript {
         // The first child must carry a ParticleSystem. It doubles as magicOrigin, the spell spawn
         // point.
         if (transform.GetChild(0).GetComponent<ParticleSystem>()) {
-            magicOrigin = transform.GetChild(0).transform;
+            magicOrigin = transform.GetChild(0);
 
             wand.aura1 = transform.GetChild(0);
             var main = wand.aura1.GetComponent<ParticleSystem>().main;
