@@ -1243,7 +1243,7 @@ public class PlayerBase : MonoBehaviourPunCallbacks
         item.SetActive(true);
         int itemIndex = inventory.IndexOf(item);
         if (itemIndex >= 0)
-            inventory[inventory.IndexOf(item)] = null;
+            inventory[itemIndex] = null;
         activeItem = null;
 
         WandScript wand = item.GetComponent<WandScript>();
